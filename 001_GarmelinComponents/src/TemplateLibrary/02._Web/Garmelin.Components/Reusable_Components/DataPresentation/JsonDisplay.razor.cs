@@ -1,0 +1,291 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Garmelin.Common.Extensions;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Garmelin.Components;
+
+public class JsonDisplay : ComponentBase
+{
+    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    {
+        if (JsonContent.IsNotNullOrEmpty())
+        {
+            object data = JsonConvert.DeserializeObject(JsonContent);
+
+            if (data is JObject jsonObject)
+            {
+                #region table
+
+                __builder.OpenElement(0, "table");
+__builder.AddAttribute(1, "class", "display table table-striped table-bordered");
+__builder.AddAttribute(2, "cellspacing", "0");
+__builder.AddAttribute(3, "style", "background-color: white;");
+__builder.OpenElement(4, "tbody");
+
+                foreach (var property in jsonObject.Properties())
+                {
+
+                    __builder.OpenElement(5, "tr");
+
+__builder.OpenElement(6, "td");
+__builder.OpenElement(7, "b");
+__builder.AddContent(8, property.Name);
+__builder.CloseElement();
+__builder.CloseElement();
+
+__builder.AddMarkupContent(9, "\n                        ");
+
+__builder.OpenElement(10, "td");
+
+                    foreach (var item in property)
+                    {
+                        if (item.Type == JTokenType.Array)
+                        {
+
+                            #region table 1
+
+                            __builder.OpenElement(11, "table");
+__builder.AddAttribute(12, "class", "table table-bordered");
+
+__builder.OpenElement(13, "thead");
+__builder.OpenElement(14, "tr");
+
+                            var arrayItem = item.First;
+                            if (arrayItem is not null)
+                                foreach (JProperty itemrow in arrayItem)
+                                {
+
+__builder.OpenElement(15, "th");
+__builder.AddContent(16, itemrow.Name);
+__builder.CloseElement();
+
+                                }
+
+__builder.CloseElement();
+__builder.CloseElement();
+
+__builder.AddMarkupContent(17, "\n                                        ");
+
+__builder.OpenElement(18, "tbody");
+
+                            foreach (var itemx in item as JArray)
+                            {
+                                __builder.OpenElement(19, "tr");
+
+                                foreach (JProperty itemrow in itemx)
+                                {
+                                    if (itemrow.HasValues)
+                                        if (itemrow.Value.Type == JTokenType.Object)
+                                        {
+                                            var itemrowlist = ((JObject)itemrow.Value).Properties().Select(x => $"<div><b>{x.Name}:</b><span> {x.Value}</span></div>").ToList();
+
+__builder.OpenElement(20, "td");
+__builder.OpenElement(21, "div");
+__builder.AddContent(22, string.Join("", itemrowlist));
+__builder.CloseElement();
+__builder.CloseElement();
+
+                                        }
+                                        else
+                                        {
+
+__builder.OpenElement(23, "td");
+__builder.AddContent(24, itemrow.Value);
+__builder.CloseElement();
+
+                                        }
+                                }
+
+__builder.CloseElement();
+
+                            }
+
+__builder.CloseElement();
+
+__builder.CloseElement();
+
+                            #endregion
+                        }
+                        else if (item.Type == JTokenType.Object)
+                        {
+
+                            #region table 2
+
+                            JObject jsonObjectx = item as JObject;
+__builder.OpenElement(25, "table");
+__builder.AddAttribute(26, "class", "table");
+__builder.AddAttribute(27, "style", "background-color: white;");
+
+__builder.OpenElement(28, "thead");
+__builder.OpenElement(29, "tr");
+
+                            foreach (var itemrow in jsonObjectx.Properties().Select(x => x.Name).ToList())
+                            {
+
+__builder.OpenElement(30, "th");
+__builder.AddContent(31, itemrow);
+__builder.CloseElement();
+
+                            }
+
+__builder.CloseElement();
+__builder.CloseElement();
+
+__builder.AddMarkupContent(32, "\n                                        ");
+
+__builder.OpenElement(33, "tbody");
+__builder.OpenElement(34, "tr");
+
+                            foreach (var itemrow in jsonObjectx.Properties())
+                            {
+                                if (itemrow.Value.Type == JTokenType.Object)
+                                {
+                                    var itemrowlist = ((JObject)itemrow.Value).Properties().Select(x => $"<div><b>{x.Name}</b> <span>: {x.Value}</span></div>").ToList();
+                                    string datacolumn = string.Join("", itemrowlist);
+
+__builder.OpenElement(35, "td");
+__builder.OpenElement(36, "div");
+__builder.AddContent(37, datacolumn);
+__builder.CloseElement();
+__builder.CloseElement();
+
+                                }
+                                else
+                                {
+
+__builder.OpenElement(38, "td");
+__builder.AddContent(39, itemrow.Value);
+__builder.CloseElement();
+
+                                }
+                            }
+
+__builder.CloseElement();
+__builder.CloseElement();
+__builder.CloseElement();
+
+                            #endregion
+                        }
+                        else
+                        {
+__builder.AddContent(40, item);
+                        }
+                    }
+
+__builder.CloseElement();
+__builder.CloseElement();
+
+                }
+
+__builder.CloseElement();
+__builder.CloseElement();
+                #endregion
+            }
+            else if (data is JArray jsonArray)
+            {
+
+                #region list
+                #region table
+                var jsonObjects = jsonArray.OfType<JObject>().ToList();
+                var jsonValues = jsonArray.OfType<JValue>().ToList();
+__builder.OpenElement(41, "table");
+__builder.AddAttribute(42, "class", "table");
+__builder.AddAttribute(43, "style", "background-color: white;");
+
+__builder.OpenElement(44, "thead");
+__builder.OpenElement(45, "tr");
+                var itm = jsonObjects.FirstOrDefault();
+                if (itm is not null)
+                    foreach (var itemrow in itm.Properties().Select(x => x.Name).ToList())
+                    {
+
+__builder.OpenElement(46, "th");
+__builder.AddContent(47, itemrow);
+__builder.CloseElement();
+
+                    }
+                else
+                {
+__builder.AddMarkupContent(48, "<th>Data</th>");
+                }
+
+__builder.CloseElement();
+__builder.CloseElement();
+
+__builder.AddMarkupContent(49, "\n            ");
+
+__builder.OpenElement(50, "tbody");
+
+                foreach (var jsonObjectx in jsonObjects)
+                {
+__builder.OpenElement(51, "tr");
+
+                    foreach (var itemrow in jsonObjectx.Properties())
+                    {
+                        if (itemrow.Value.Type == JTokenType.Array)
+                        {
+__builder.AddMarkupContent(52, "<td>UNSUPPORTED</td>");
+                        }
+                        else if (itemrow.Value.Type == JTokenType.Object)
+                        {
+                            var itemrowlist = ((JObject)itemrow.Value).Properties().Select(x => $"<div><b>{x.Name}</b> <span>: {x.Value}</span></div>").ToList();
+                            string datacolumn = string.Join("", itemrowlist);
+
+__builder.OpenElement(53, "td");
+__builder.OpenElement(54, "div");
+__builder.AddContent(55, datacolumn);
+__builder.CloseElement();
+__builder.CloseElement();
+
+                        }
+                        else
+                        {
+
+__builder.OpenElement(56, "td");
+__builder.AddContent(57, itemrow.Value);
+__builder.CloseElement();
+
+                        }
+                    }
+
+__builder.CloseElement();
+
+                }
+
+                foreach (var jsonValue in jsonValues)
+                {
+
+__builder.OpenElement(58, "tr");
+
+__builder.OpenElement(59, "td");
+__builder.AddContent(60, jsonValue.Value);
+__builder.CloseElement();
+
+__builder.CloseElement();
+
+                }
+
+__builder.CloseElement();
+
+__builder.CloseElement();
+                #endregion
+                #endregion
+
+
+            }
+            else
+            {
+
+__builder.OpenElement(61, "pre");
+__builder.AddContent(62, JsonContent);
+__builder.CloseElement();
+
+            }
+        }
+    }
+
+    [Parameter]
+    public string JsonContent { get; set; }
+}

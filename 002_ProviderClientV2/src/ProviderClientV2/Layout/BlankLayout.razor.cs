@@ -1,0 +1,27 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Garmelin.Services;
+
+namespace Garmelin.ProviderClientV2.Layout
+{
+    [Authorize(Policy = "ProviderPortalUser")]
+    public class BlankLayout : LayoutComponentBase
+    {
+        [Inject] IStateService StateService { get; set; }
+
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        {
+            builder.AddContent(0, Body);
+        }
+
+        protected override async Task OnInitializedAsync()
+        {
+            if (!StateService.SecurityIsLoaded())
+            {
+                await StateService.InitAsync();
+            }
+            await base.OnInitializedAsync();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Garmelin.Models.ViewModels
+{
+    public class ClaimBatchAction
+    {
+        public string Operation { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Garmelin.Models
+{
+    public class Language:BaseEntity
+    {
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,5 @@
+public class EtrrErrorCode
+{
+    public string Code { get; set; }
+    public string Description { get; set; }
+}

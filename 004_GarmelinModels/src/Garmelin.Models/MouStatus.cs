@@ -1,0 +1,8 @@
+namespace Garmelin.Models;
+
+public enum MouStatus
+{
+    No,
+    MOU,
+    SMOU
+}

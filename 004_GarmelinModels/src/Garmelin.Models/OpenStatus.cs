@@ -1,0 +1,7 @@
+namespace Garmelin.Models;
+
+public enum OpenStatus
+{
+    Active = 1,
+    Maintenance = 2,
+}

@@ -1,0 +1,6 @@
+namespace Garmelin.Models.Parameters;
+
+public interface IOrderedQueryParameters
+{
+    string OrderBy { get; set; }
+}

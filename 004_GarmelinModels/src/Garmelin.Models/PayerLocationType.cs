@@ -1,0 +1,8 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Garmelin.Models;
+
+public enum PayerLocationType
+{
+    [Display(Name = "Center")] PaceCenter = 1,
+}

@@ -1,0 +1,7 @@
+namespace Garmelin.Models;
+
+public enum PaymentBatchStatus
+{
+    Open = 0,
+    Closed = 1
+}

@@ -1,0 +1,14 @@
+using System.Text.Json.Serialization;
+
+namespace Garmelin.Models;
+
+public enum PaymentType
+{
+    Projected = 1,
+    
+    Payment = 2,
+    
+    Adjustment = 3,
+    
+    Recoupment = 4
+}

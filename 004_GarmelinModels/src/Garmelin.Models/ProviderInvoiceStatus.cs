@@ -1,0 +1,8 @@
+namespace Garmelin.Models;
+
+public enum ProviderInvoiceStatus
+{
+    Submitted = 0,
+    Accepted = 1,
+    Rejected = 2,
+}

@@ -1,0 +1,7 @@
+namespace Garmelin.Models;
+
+public enum ProviderType
+{
+    Individual = 1,
+    Organization
+}

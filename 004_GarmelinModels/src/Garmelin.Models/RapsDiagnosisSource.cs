@@ -1,0 +1,7 @@
+namespace Garmelin.Models;
+
+public enum RapsDiagnosisSource
+{
+    Claim,
+    File
+}

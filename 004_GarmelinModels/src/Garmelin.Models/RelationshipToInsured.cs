@@ -1,0 +1,9 @@
+namespace Garmelin.Models;
+
+public enum RelationshipToInsured
+{
+    Self,
+    Spouse,
+    Child,
+    Other
+}

@@ -1,0 +1,8 @@
+namespace Garmelin.Models;
+
+public enum RiskAssessmentCode
+{
+    A,
+    B,
+    C
+}

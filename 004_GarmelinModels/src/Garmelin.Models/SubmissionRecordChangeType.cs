@@ -1,0 +1,8 @@
+namespace Garmelin.Models;
+
+public enum SubmissionRecordChangeType
+{
+    Add,
+    Delete,
+    Unknown
+}

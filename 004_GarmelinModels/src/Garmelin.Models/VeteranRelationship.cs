@@ -1,0 +1,9 @@
+namespace Garmelin.Models;
+
+public enum VeteranRelationship
+{
+    Self = 1,
+    Spouse,
+    Child,
+    Other
+}

@@ -1,0 +1,7 @@
+namespace Garmelin.Models.ViewModels;
+
+public enum EncounterSubmissionValidationErrorType
+{
+    Exclude = 0,
+    Prevalidation
+}

@@ -1,0 +1,7 @@
+namespace Garmelin.Models.ViewModels;
+
+public enum ErrorType
+{
+    Unknown,
+    OptimisticConcurrency
+}

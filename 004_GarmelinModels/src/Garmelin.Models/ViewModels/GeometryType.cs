@@ -1,0 +1,6 @@
+namespace Garmelin.Models.ViewModels;
+
+public enum GeometryType
+{
+    Point = 0,
+}

@@ -1,0 +1,8 @@
+namespace Garmelin.Models.ViewModels;
+
+public enum RapsFileImportType
+{
+    Mediture,
+    Capstone,
+    RapsSubmission
+}

@@ -1,0 +1,6 @@
+namespace Garmelin.Models;
+
+public class County : BaseEntity
+{
+    public string Name { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace Garmelin.Models
+{
+    public class Edi999ErrorContext
+    {
+        public string Name { get; set; }
+        public string Reference { get; set; }
+    }
+}

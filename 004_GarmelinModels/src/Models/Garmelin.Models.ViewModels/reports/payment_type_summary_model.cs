@@ -1,0 +1,20 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Garmelin.Models.ViewModels
+{
+    public class PaymentTypeSummaryByAccountingMonthModel
+    {
+        public string Member { get; set; }
+        [Display(Name = "Accounting Month")]
+        public DateTime AccountingMonth { get; set; }
+        [Display(Name = "Medicare A/B")]
+        public decimal MedicareABTotal { get; set; }
+        [Display(Name = "Medicare D")]
+        public decimal MedicareDTotal { get; set; }
+        [Display(Name = "Medicaid")]
+        public decimal MedicaidTotal { get; set; }
+        [Display(Name = "Private Pay")]
+        public decimal PrivatePayTotal { get; set; }
+        public decimal Total { get { return MedicareABTotal + MedicareDTotal + MedicaidTotal + PrivatePayTotal; } }
+    }
+}

@@ -1,0 +1,80 @@
+namespace Garmelin.Models.ViewModels
+{
+    public class EncounterExportModel
+    {
+        public string Tcn { get; set; }
+        public string Status { get; set; }
+        public string MemberFirstName { get; set; }
+        public string MemberLastName { get; set; }
+        public string MemberMiddleName { get; set; }
+        public string PreferredName { get; set; }
+        public string ExternalMemberId { get; set; }
+        public string MemberGender { get; set; }
+        public string MemberBirthDate { get; set; }
+        public string MemberAddress { get; set; }
+        public string BillingProviderName { get; set; }
+        public string BillingProviderId { get; set; }
+        public string BillingProviderTaxId { get; set; }
+        public string BillingProviderNpi { get; set; }
+        public string BillingProviderTaxonomy { get; set; }
+        public string BillingProviderCcn { get; set; }
+        public string BillingProviderAddress { get; set; }
+        public string RenderingProviderName { get; set; }
+        public string RenderingProviderFirstName { get; set; }
+        public string RenderingProviderLastName { get; set; }
+        public string RenderingProviderTaxonomy { get; set; }
+        public string RenderingProviderNpi { get; set; }
+        public string ReferringProviderFirstName { get; set; }
+        public string ReferringProviderLastName { get; set; }
+        public string ReferringProviderNpi { get; set; }
+        public string PriorAuthorizationNumber { get; set; }
+        public string ClaimNumber { get; set; }
+        public bool Void { get; set; }
+        public string SourceId { get; set; }
+        public string SecondarySourceIds { get; set; }
+        public string PayerResponsibility { get; set; }
+        public string ServiceFacilityLocationName { get; set; }
+        public string ServiceFacilityLocationNpi { get; set; }
+        public string ClaimType { get; set; }
+        public string AmbulancePickupAddress { get; set; }
+        public string AmbulanceDropoffAddress { get; set; }
+        public string HospitalizationStartDate { get; set; }
+        public string HospitalizationEndDate { get; set; }
+        public string StatementStartDate { get; set; }
+        public string StatementEndDate { get; set; }
+        public string MedicaidId { get; set; }
+        public string MedicareId { get; set; }
+        public int Sequence { get; set; }
+        public string FromDate { get; set; }
+        public string ToDate { get; set; }
+        public string PlaceOfServiceCode { get; set; }
+        public string ProcedureCode { get; set; }
+        public float Units { get; set; }
+        public string UnitType { get; set; }
+        public string Diagnosis1 { get; set; }
+        public string Diagnosis2 { get; set; }
+        public string Diagnosis3 { get; set; }
+        public string Diagnosis4 { get; set; }
+        public string Modifier1 { get; set; }
+        public string Modifier2 { get; set; }
+        public string Modifier3 { get; set; }
+        public string Modifier4 { get; set; }
+        public decimal SubmittedCharges { get; set; }
+        public decimal BilledAmount { get; set; }
+        public decimal ApprovedAmount { get; set; }
+        public System.DateTime? PaidDate { get; set; }
+        public string StandardizedRemarkCode { get; set; }
+        public decimal LineAdjudicationInformationPaidAmount { get; set; }
+        public string LineAdjudicationInformationProcedureCode { get; set; }
+        public string LineAdjudicationInformationModifier1 { get; set; }
+        public string LineAdjudicationInformationModifier2 { get; set; }
+        public string LineAdjudicationInformationModifier3 { get; set; }
+        public string LineAdjudicationInformationModifier4 { get; set; }
+        public float LineAdjudicationInformationUnits { get; set; }
+        public string LineAdjudicationInformationPaidDate { get; set; }
+        public string RenderingProviderAddress { get; set; }
+        public string ExcludeEncounterReason { get; set; }
+        public string RevenueCode { get; set; }
+
+    }
+}

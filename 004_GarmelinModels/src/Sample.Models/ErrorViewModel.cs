@@ -1,0 +1,11 @@
+using System;
+
+namespace Sample.Models
+{
+    public class ErrorViewModel
+    {
+        public string RequestId { get; set; }
+
+        public bool ShowRequestId => !String.IsNullOrEmpty(RequestId);
+    }
+}
