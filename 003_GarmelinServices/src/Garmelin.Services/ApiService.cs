@@ -31,7 +31,7 @@ namespace Garmelin.Services
             {
                 Member = await GetAsync<Garmelin.Models.Member>(id),
                 Assessments = await GetListAsync<Assessment>(new() { { "memberId", id } }, "ByMember"),
-                MedicationList = await GetAsync<MedicationList>(new() { { "memberId", id } }),
+                MedicationList = await GetAsync<MedicationList>(new Dictionary<string, string> { { "memberId", id } }),
                 UnsignedDocuments = await GetListAsync<Garmelin.Models.Document, UnsignedDocument>(new() { { "memberId", id } }, "Unsigned"),
 
             };

@@ -88,6 +88,7 @@ namespace Garmelin.Services
 	event Func<Task> OnChangeAsync;
 	bool SecurityIsLoaded();
 	bool HasPermission(SecureArea area, AccessLevel accessLevel);
+	bool HasPermission(SecureArea area) => HasPermission(area, AccessLevel.Read);
 	bool HasReadOnly(SecureArea area);
 	Task InitAsync();
 	Task SelectMember(Member member);

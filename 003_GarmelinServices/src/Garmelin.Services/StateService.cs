@@ -28,6 +28,7 @@ namespace Garmelin.Services
         public Queue<SelectedMemberModel> RecentMembers { get => SyncSessionStorage.GetItem<Queue<SelectedMemberModel>>(nameof(RecentMembers)) ?? new Queue<SelectedMemberModel>(); }
         public List<SelectedMemberModel> PinnedMembers { get => SyncSessionStorage.GetItem<List<SelectedMemberModel>>(nameof(PinnedMembers)) ?? new List<SelectedMemberModel>(); }
         public SelectedBillingProvider SelectedBillingProvider { get => null; }
+        public AuthenticatedProviderUser CurrentUser { get; set; }
 
         public event Action OnChange;
         public event Func<Task> OnChangeAsync;
@@ -129,6 +130,13 @@ namespace Garmelin.Services
             NotifyStateChanged();
         }
 
+        public async Task SelectBillingProvider(BillingProviderInfo billingProvider)
+        {
+            await SessionStorage.SetItemAsync(nameof(SelectedBillingProvider), new SelectedBillingProvider(billingProvider));
+
+            NotifyStateChanged();
+        }
+
         private void NotifyStateChanged()
         {
             OnChange?.Invoke();
@@ -159,6 +167,11 @@ namespace Garmelin.Services
             Settings = await Http.GetFromJsonAsync<SystemSettings>("System/GetSettings");
             var response = await Http.GetFromJsonAsync<HashSet<SecureAreaAccess>>("AppUser/GetSecureAreaList");
             _currentSecureAreaAccessSet = response;
+        }
+
+        public Task LoadSettingsFromLocal()
+        {
+            throw new NotImplementedException();
         }
     }
 }

@@ -1,7 +1,7 @@
 using System.Reflection;
 using System.ComponentModel.DataAnnotations;
 using Garmelin.Models.ViewModels;
-using Garmelin.Models.Claim;
+using static Garmelin.Models.Claim;
 using Garmelin.Master.Models;
 
 
@@ -195,7 +195,7 @@ namespace Garmelin.Models
         public static List<EnumModel<T>> GetEnumModels<T>(bool alphaSort = true) where T : System.Enum
         {
             List<EnumModel<T>> models = new List<EnumModel<T>>();
-            foreach (var fieldInfo in typeof(T).GetEnumValues())
+            foreach (var fieldInfo in typeof(T).GetEnumValues().Cast<object>().Distinct())
             {
                 models.Add(new EnumModel<T>()
                 {

@@ -5,4 +5,5 @@ namespace Garmelin.Models;
 public enum PayerLocationType
 {
     [Display(Name = "Center")] PaceCenter = 1,
+    _Center = PaceCenter,
 }

@@ -10,5 +10,9 @@ public enum PaymentType
     
     Adjustment = 3,
     
-    Recoupment = 4
+    Recoupment = 4,
+
+    Charge = 5,
+
+    WithHoldRefund = 6
 }

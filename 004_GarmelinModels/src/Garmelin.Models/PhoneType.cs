@@ -3,6 +3,7 @@ namespace Garmelin.Models;
 public enum PhoneType
 {
     None = 0,
+    Unspecified = None,
     Home = 1,
     Mobile = 2,
     Work = 3,

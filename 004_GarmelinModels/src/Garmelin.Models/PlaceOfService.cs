@@ -14,6 +14,7 @@ public enum PlaceOfService
     [Display(Name = "Tribal 638 Provider - based Facility")]Tribal638ProviderBased = 8,
     [Display(Name = "Prison/Correctional Facility")]Prison = 9,
     Office = 11,
+    OfficeOrClinic = Office,
     Home = 12,
     [Display(Name = "Assisted Living Facility")]AssistedLivingFacility = 13,
     [Display(Name = "Group Home")]GroupHome = 14,
@@ -53,6 +54,10 @@ public enum PlaceOfService
     [Display(Name = "Public Health Clinic")]PublicHealthClinic = 71,
     [Display(Name = "Rural Health Clinic")]RuralHealthClinic = 72,
     [Display(Name = "Independent Laboratory")]IndependentLaboratory = 81,
-    [Display(Name = "Other Place of Service")]Other = 99
+    [Display(Name = "Other Place of Service")]Other = 99,
+    OffCampusOutpatientHospital = OffCampusOutpatientHostpital,
+    EmergencyRoom = EmergencyRoomHospital,
+    AmbulatorySurgicalCenter = AnbulatorySurgicalCenter,
+    AmbulanceAirOrWater = AmbulanceAirorWater
 
 }

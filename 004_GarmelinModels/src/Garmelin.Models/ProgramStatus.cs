@@ -16,5 +16,8 @@ public enum ProgramStatus
     [Display(Name = "WA-Fin-I")]WAFinI = 14,
     [Display(Name = "WA-D")]WAD = 68,
     [Display(Name = "LCM 5")]LCM5 = 77,
-    [Display(Name = "Transition Navigation")]TN = 78
+    [Display(Name = "Transition Navigation")]TN = 78,
+    [Display(Name = "Within The Normal Threshold")]WithinTheNormalThreshold = 79,
+    [Display(Name = "Unusual Utilization Claims")]UnusualUtilizationClaims = 80,
+    [Display(Name = "NIR Level One More Unusual Utilization Claims")]NirLeveOneMoreUnusualUtilizationClaims = 81
 }

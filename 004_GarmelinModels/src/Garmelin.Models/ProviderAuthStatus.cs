@@ -8,4 +8,7 @@ public enum ProviderAuthStatus
     Declined = 3,
     Changed = 4,
     Assigned = 30,
+    Approved = Accepted,
+    Pending = Requested,
+    Pass = Declined,
 }

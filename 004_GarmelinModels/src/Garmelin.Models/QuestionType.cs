@@ -12,5 +12,7 @@ public enum QuestionType
     [Display(Name = "Integer")] Integer = 4,
     [Display(Name = "Complex Question")] ComplexQuestion = 5,
     [Display(Name = "Decimal")] Decimal = 6,
-    [Display(Name = "Date")] DateTime = 7
+    [Display(Name = "Date")] DateTime = 7,
+    Text = FreeText, TextArea = FreeTextArea, Choice = SingleSelect, MultipleChoice = MultiSelect,
+    Number = Integer, Complex = ComplexQuestion, Form = ComplexQuestion, SubForm = ComplexQuestion, Date = DateTime
 }

@@ -38,5 +38,32 @@ public enum SecureArea
     FeeSchedule,
     BenefitPlan,
     Medical,
-    ClaimReview
+    ClaimReview,
+    Admission,
+    Attendance,
+    EnrollmentJoinDate,
+    HospitalAuthorizations,
+    InvoicesForPayment,
+
+    // Other spellings callers use for the areas above
+    Members = Member, MemberList = Member,
+    Enrollments = Enrollment,
+    Claims = Claim, ClaimList = Claim,
+    Contacts = Contact, MemberContact = Contact,
+    Notes = Note,
+    ServiceAuthorizations = Authorization,
+    CarePlans = CarePlan, Careplan = CarePlan,
+    Medications = MedicationList,
+    Billing = CapitatedPayment,
+    Tasks = Task,
+    Documents = Document,
+    AssignedUsers = CareTeam,
+    EnrollmentCareSetting = CareSetting,
+    WorkspaceDiagnoses = Diagnosis,
+    PaymentGroups = PaymentGroup,
+    Messages = Message,
+    ProviderInvoices = ProviderInvoice,
+    process_837encounters = Encounter,
+    CmsStatus = Medicare,
+    Plan = BenefitPlan
 }

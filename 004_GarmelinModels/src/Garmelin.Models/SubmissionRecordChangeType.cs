@@ -4,5 +4,6 @@ public enum SubmissionRecordChangeType
 {
     Add,
     Delete,
-    Unknown
+    Unknown,
+    None
 }

@@ -10,5 +10,6 @@ public enum SubmissionRecordType
     [Display(Name = "Care Setting", ShortName = "C")]CareSetting = 4,
     [Display(Name = "SW Assessment", ShortName = "A")]SwAssessment = 5,
     [Display(Name = "RN Assessment", ShortName = "R")] RnAssessment = 6,
-    [Display(Name = "Medication", ShortName = "M")]Medication = 7
+    [Display(Name = "Medication", ShortName = "M")]Medication = 7,
+    Enrollment = 8
 }

@@ -8,5 +8,8 @@ public enum SubmissionStatus
     Submitted = 1,
     Accepted = 2,
     Error = 3,
-    Resubmit = 4
+    Resubmit = 4,
+    Canceled = 5,
+    Saved = NotSubmitted,
+    WaitingToBeSubmitted = NotSubmitted
 }

@@ -129,7 +129,7 @@ public class OfflineApiService : IApiService
             logger.LogError(ex, ex.Message);
         }
     }
-    public async Task<PagedResult<VM>> SearchPagedAsync<T,VM>(Models.Parameters.IPagedQueryParameters parameters, string? action = null, string? successMessage = null,
+    public async Task<PagedResult<VM>> SearchPagedAsync<T,VM>(Garmelin.Models.Parameters.IPagedQueryParameters parameters, string? action = null, string? successMessage = null,
             string? errorMessage = null) where VM : class, new()
     {
         try
@@ -286,15 +286,15 @@ public class OfflineApiService : IApiService
     {
         throw new NotImplementedException();
     }
-    public Task<List<VM>> SearchAsync<T, VM>(Models.Parameters.IOrderedQueryParameters parameters, string? action = null) where VM : class
+    public Task<List<VM>> SearchAsync<T, VM>(Garmelin.Models.Parameters.IOrderedQueryParameters parameters, string? action = null) where VM : class
     {
         throw new NotImplementedException();
     }
-    public Task<List<T>> SearchAsync<T>(Models.Parameters.IOrderedQueryParameters parameters) where T : class
+    public Task<List<T>> SearchAsync<T>(Garmelin.Models.Parameters.IOrderedQueryParameters parameters) where T : class
     {
         throw new NotImplementedException();
     }
-    public Task<PagedResult<T>> SearchPagedAsync<T>(Models.Parameters.IPagedQueryParameters parameters, string? action = null) where T : class
+    public Task<PagedResult<T>> SearchPagedAsync<T>(Garmelin.Models.Parameters.IPagedQueryParameters parameters, string? action = null) where T : class
     {
         throw new NotImplementedException();
     }

@@ -49,6 +49,11 @@ public class OfflineStateService : IStateService
                                     new SelectedMemberModel();
     public Queue<SelectedMemberModel> RecentMembers => 
         syncSessionStorage.GetItem<Queue<SelectedMemberModel>>("RecentMembers") ?? new Queue<SelectedMemberModel>();
+    public List<SelectedMemberModel> PinnedMembers =>
+        syncSessionStorage.GetItem<List<SelectedMemberModel>>("PinnedMembers") ?? new List<SelectedMemberModel>();
+    public SelectedBillingProvider SelectedBillingProvider =>
+        syncSessionStorage.GetItem<SelectedBillingProvider>("SelectedBillingProvider") ?? new SelectedBillingProvider();
+    public AuthenticatedProviderUser CurrentUser { get; set; }
     
     public AssessmentParameters AssessmentParameters { get; set; }
     public ClaimParameters ClaimParameters { get; set; } = new();
@@ -134,6 +139,12 @@ public class OfflineStateService : IStateService
     public async Task ClearSelectedMember()
     {
         await sessionStorage.SetItemAsync("SelectedMember", new SelectedMemberModel());
+        NotifyStateChanged();
+    }
+
+    public async Task SelectBillingProvider(BillingProviderInfo billingProvider)
+    {
+        await sessionStorage.SetItemAsync("SelectedBillingProvider", new SelectedBillingProvider(billingProvider));
         NotifyStateChanged();
     }
     

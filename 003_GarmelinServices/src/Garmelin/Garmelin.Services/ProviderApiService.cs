@@ -211,6 +211,30 @@ namespace Garmelin.Services
             return (await SendRequest<PagedResult<T>>(new HttpRequestMessage(HttpMethod.Get, request)))?.Data;
         }
 
+        public async Task<PagedResult<VM>> SearchPagedAsyncPublic<T, VM>(IPagedQueryParameters parameters, string action = null, string successMessage = null, string errorMessage = null) where VM : class, new()
+        {
+            var request = new StringBuilder($"{typeof(T).Name}")
+                .AppendIf(action != null, $"/{action}")
+                .AppendIf(parameters != null, $"?{parameters}").ToString();
+
+            try
+            {
+                var response = await _publicClient.Client.SendAsync(new HttpRequestMessage(HttpMethod.Get, request));
+                var result = response.IsSuccessStatusCode ? await ReadFromJsonAsyncSafe<PagedResult<VM>>(response) : null;
+                if (result?.Success == true && successMessage != null)
+                    _notificationService.Success($"{successMessage} {result.Message}");
+                else if (result?.Success != true)
+                    _notificationService.Error(errorMessage ?? "An unspecified error occurred.");
+                return result?.Data;
+            }
+            catch (Exception exc)
+            {
+                _logger.LogError(exc, exc.Message);
+                _notificationService.Error(errorMessage ?? "An unspecified error occurred.");
+            }
+            return null;
+        }
+
         public async Task<List<T>> SearchAsync<T>(IOrderedQueryParameters parameters) where T : class
         {
             var request = new StringBuilder($"{typeof(T).Name}")
@@ -249,6 +273,21 @@ namespace Garmelin.Services
             };
 
             return await SendRequest(request, !suppressSuccessNotification ? $"{entityType.PascalCase()} saved." : null, $"Error saving {entityType}.");
+        }
+
+        public async Task<Result> PatchAsync<T, U>(string id, U updatedValue, string action = null, Dictionary<string, string> parameters = null)
+        {
+            var entityType = typeof(T).Name;
+            var actionRequest = new StringBuilder($"{entityType}/{id}")
+                .AppendIf(action != null, $"/{action}")
+                .AppendIf(parameters != null, $"?{parameters.ToQueryString()}").ToString();
+
+            var request = new HttpRequestMessage(HttpMethod.Put, actionRequest)
+            {
+                Content = JsonContent.Create(updatedValue)
+            };
+
+            return await SendRequest(request, $"{entityType.PascalCase()} saved.", $"Error saving {entityType}.");
         }
 
         public async Task<string> PostAsync<T>(T entity) where T : BaseEntity

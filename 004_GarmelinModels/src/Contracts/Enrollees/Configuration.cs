@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using Garmelin.Common.Extensions;
-using Garmelin.Common.Models;
 using Garmelin.Models.DataAnnotations;
-using Garmelin.Models.Encounters;
-using Garmelin.Models.Raps;
 
 namespace Garmelin.Models
 {

@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using Garmelin.Common.Extensions;
-using Garmelin.Models.Master;
+using Garmelin.Master.Models;
 
 namespace Garmelin.Models;
 
@@ -426,7 +426,7 @@ public static class MemberExtensions
         if (mi_choice == null) return null;
 
         var programStatus = mi_choice.CareStatuses
-            .Where(s => s.RecordChangeType != Common.Enums.SubmissionRecordChangeType.Delete)
+            .Where(s => s.RecordChangeType != SubmissionRecordChangeType.Delete)
             .Where(s => s.Type == CareStatusType.Program)
             .Where(s => s.EffectiveDate <= asOfDate)
             .Where(s => s.EndDate == null || s.EndDate >= asOfDate)
@@ -449,7 +449,7 @@ public static class MemberExtensions
             return false;
 
         var programStatus = mi_choice.CareStatuses
-            .Where(s => s.RecordChangeType != Common.Enums.SubmissionRecordChangeType.Delete)
+            .Where(s => s.RecordChangeType != SubmissionRecordChangeType.Delete)
             .Where(s => s.Type == CareStatusType.Program)
             .Where(s => s.ProgramStatus == ProgramStatus.WAY)
             .Where(s => s.EffectiveDate <= startDate)
@@ -466,7 +466,7 @@ public static class MemberExtensions
 
         var result = careStatuses
             .Where(s => s.Type == CareStatusType.Close)
-            .Where(s => s.RecordChangeType == Common.Enums.SubmissionRecordChangeType.Add)
+            .Where(s => s.RecordChangeType == SubmissionRecordChangeType.Add)
             .Where(s => s.EffectiveDate <= asOfDate)
             .FirstOrDefault();
 
@@ -480,7 +480,7 @@ public static class MemberExtensions
         asOfDate ??= DateTime.Today;
 
         var current_care_setting_status = careStatuses?.Where(s => s.Type == CareStatusType.CareSetting)
-            .Where(s => s.RecordChangeType == Common.Enums.SubmissionRecordChangeType.Add)
+            .Where(s => s.RecordChangeType == SubmissionRecordChangeType.Add)
             .Where(s => s.EffectiveDate <= asOfDate)
             .Where(s => s.EndDate == null || s.EndDate >= asOfDate)
             .Select(s => s.CareSettingStatus.GetDisplayName())
@@ -492,7 +492,7 @@ public static class MemberExtensions
             return current_close_status?.CloseStatus.GetDisplayName() + " - " + current_close_status?.CloseReason.GetDisplayName();
 
         var current_open_status = careStatuses?.Where(s => s.Type == CareStatusType.Open)
-            .Where(s => s.RecordChangeType == Common.Enums.SubmissionRecordChangeType.Add)
+            .Where(s => s.RecordChangeType == SubmissionRecordChangeType.Add)
             .Where(s => s.EffectiveDate <= asOfDate)
             .Where(s => s.EndDate == null || s.EndDate >= asOfDate)
             .Select(s => s.OpenStatus.GetDisplayName())
@@ -502,7 +502,7 @@ public static class MemberExtensions
             return "None - " + current_care_setting_status;
 
         var current_program_status = careStatuses?.Where(s => s.Type == CareStatusType.Program)
-            .Where(s => s.RecordChangeType == Common.Enums.SubmissionRecordChangeType.Add)
+            .Where(s => s.RecordChangeType == SubmissionRecordChangeType.Add)
             .Where(s => s.EffectiveDate <= asOfDate)
             .Where(s => s.EndDate == null || s.EndDate >= asOfDate)
             .Select(s => s.ProgramStatus.GetDisplayName())

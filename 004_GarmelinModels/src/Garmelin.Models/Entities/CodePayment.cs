@@ -1,6 +1,6 @@
 using Microsoft.VisualBasic;
 using System.Text.Json.Serialization;
-using Garmelin.Models.Claim;
+using static Garmelin.Models.Claim;
 using Garmelin.Models.ViewModels;
 using Garmelin.Master.Models;
 
@@ -62,9 +62,9 @@ namespace Garmelin.Models
 
         public ResultValue<decimal> CalculatePayment(ClaimService claimService, List<Modifier> modifierAdjustments)
         {
-            return new ResultValue<decimal>(Data: (claimService.ApprovedUnits ?? 0) * Amount, 
-                Success: true, 
-                ErrorType: ErrorType.Unknown);
+            return new ResultValue<decimal>(data: (decimal)(claimService.ApprovedUnits ?? 0) * Amount, 
+                success: true, 
+                errorType: ErrorType.Unknown);
         }
     }
 }

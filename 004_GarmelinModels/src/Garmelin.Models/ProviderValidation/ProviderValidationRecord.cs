@@ -1,4 +1,3 @@
-using Garmelin.Models.BulkImport;
 
 namespace Garmelin.Models.ProviderValidation
 {

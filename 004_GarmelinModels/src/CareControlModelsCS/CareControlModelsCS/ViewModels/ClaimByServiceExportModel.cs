@@ -1,6 +1,6 @@
 using System;
 using Microsoft.AspNetCore.Components.RenderTree;
-using Garmelin.Models.Extensions;
+using static Garmelin.Models.Extensions;
 
 namespace Garmelin.Models.ViewModels
 {

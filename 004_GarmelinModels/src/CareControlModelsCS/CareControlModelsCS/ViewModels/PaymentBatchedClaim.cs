@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Garmelin.Models.Extensions;
+using static Garmelin.Models.Extensions;
 
 
 namespace Garmelin.Models.ViewModels

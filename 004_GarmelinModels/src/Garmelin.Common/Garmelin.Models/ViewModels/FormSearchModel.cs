@@ -1,5 +1,5 @@
 using Garmelin.Common.Extensions;
-using Garmelin.Master.Models.Models;
+using Garmelin.Master.Models;
 
 namespace Garmelin.Models.ViewModels
 {

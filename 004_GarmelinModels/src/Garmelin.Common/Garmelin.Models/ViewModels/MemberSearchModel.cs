@@ -1,5 +1,5 @@
 using Garmelin.Common.Extensions;
-using Garmelin.Master.Models.Models;
+using Garmelin.Master.Models;
 using System;
 
 namespace Garmelin.Models.ViewModels

@@ -1,5 +1,5 @@
 using Garmelin.Common.Extensions;
-using Garmelin.Models.Extensions;
+using static Garmelin.Models.Extensions;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations;

@@ -1,4 +1,4 @@
-using Garmelin.Models.Extensions;
+using static Garmelin.Models.Extensions;
 using Garmelin.Models.ViewModels;
 using System.Collections.Generic;
 

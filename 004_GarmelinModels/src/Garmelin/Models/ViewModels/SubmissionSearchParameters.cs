@@ -1,5 +1,4 @@
 using Garmelin.Models.Parameters;
-using Garmelin.Models.SubmittedClaim;
 using System.Text;
 
 namespace Garmelin.Models.ViewModels

@@ -1,8 +1,4 @@
-using Garmelin.Models.Users;
-using Garmelin.Models.Task;
-using Garmelin.Models.MasterConfiguration;
-using Garmelin.Models.Member;
-using Garmelin.Models.DataSource.MemberEntry;
+using static Garmelin.Models.Member;
 
 namespace Garmelin.Models.ViewModels
 {

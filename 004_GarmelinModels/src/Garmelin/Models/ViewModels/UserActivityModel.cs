@@ -1,5 +1,3 @@
-using Garmelin.Models.DataSource.MemberEntry;
-
 namespace Garmelin.Models.ViewModels
 {
     /// <summary>

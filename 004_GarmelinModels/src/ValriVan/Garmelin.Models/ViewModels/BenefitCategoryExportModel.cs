@@ -1,4 +1,3 @@
-using Garmelin.Models.Attributes;
 using System.ComponentModel.DataAnnotations;
 
 namespace Garmelin.Models.ViewModels

@@ -1,0 +1,15 @@
+using System.ComponentModel.DataAnnotations;
+using System.Reflection;
+
+namespace Garmelin.Common.Extensions;
+
+public static class EnumExtensions
+{
+    /// <summary>The enum's display name, made plural when <paramref name="count"/> is not one ("Hours").</summary>
+    public static string GetDisplayName(this Enum value, decimal count)
+    {
+        var name = value.ToString();
+        name = value.GetType().GetField(name)?.GetCustomAttribute<DisplayAttribute>()?.Name ?? name;
+        return count == 1 || name.EndsWith("s") ? name : name + "s";
+    }
+}

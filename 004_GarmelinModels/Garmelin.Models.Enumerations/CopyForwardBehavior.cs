@@ -1,0 +1,3 @@
+namespace Garmelin.Models.Enumerations;
+
+public enum CopyForwardBehavior { None = 1, Hint = 2 }

@@ -1,0 +1,54 @@
+// Stand-in for Telerik UI for Blazor (not served by NuGet): the data-source request the grid and the combo box
+// hand to their OnRead handlers, with its sort, filter and group descriptors.
+namespace Telerik.DataSource
+{
+    public enum ListSortDirection { Ascending, Descending }
+
+    public enum FilterOperator { Contains }
+
+    public enum FilterCompositionLogicalOperator { And, Or }
+
+    public interface IFilterDescriptor { }
+
+    public class FilterDescriptor : IFilterDescriptor
+    {
+        public string Member { get; set; }
+        public FilterOperator Operator { get; set; }
+        public object Value { get; set; }
+    }
+
+    // The grid's search box sends one of these: the search text against each string column, joined by Or.
+    public class CompositeFilterDescriptor : IFilterDescriptor
+    {
+        public FilterCompositionLogicalOperator LogicalOperator { get; set; }
+        public IList<IFilterDescriptor> FilterDescriptors { get; set; } = new List<IFilterDescriptor>();
+    }
+
+    public class SortDescriptor
+    {
+        public SortDescriptor() { }
+        public SortDescriptor(string member, ListSortDirection sortDirection) { Member = member; SortDirection = sortDirection; }
+        public string Member { get; set; }
+        public ListSortDirection SortDirection { get; set; }
+    }
+
+    public class GroupDescriptor
+    {
+        public string Member { get; set; }
+        public Type MemberType { get; set; }
+    }
+
+    public class DataSourceRequest
+    {
+        public int Page { get; set; }
+        public int PageSize { get; set; }
+        public IList<SortDescriptor> Sorts { get; set; } = new List<SortDescriptor>();
+        public IList<IFilterDescriptor> Filters { get; set; } = new List<IFilterDescriptor>();
+    }
+}
+
+namespace Telerik.DataSource.Extensions
+{
+    // Two callers import this namespace but use nothing from it; it only has to exist.
+    public static class QueryableExtensions { }
+}
