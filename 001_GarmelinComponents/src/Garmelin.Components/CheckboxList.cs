@@ -55,7 +55,14 @@ namespace Garmelin.Components
                     __builder.AddAttribute(3, "class", "row");
                     __builder.OpenElement(4, "div");
                     __builder.AddAttribute(5, "class", "col-1");
-                    __Blazor.Garmelin.Components.CheckboxList.TypeInference.CreateTelerikCheckBox_0(__builder, 6, 7, Id, 8, EventCallback.Factory.Create<object>(this, value =>    CheckboxChanged(itemValue, value)), 9, Enabled, 10, isChecked, 11, EventCallback.Factory.CreateInferred<bool>(this, __value => isChecked = __value, isChecked), 12, () => isChecked);
+                    __builder.OpenComponent<TelerikCheckBox<bool>>(6);
+                    __builder.AddComponentParameter(7, "Id", Id);
+                    __builder.AddComponentParameter(8, "OnChange", EventCallback.Factory.Create<object>(this, value =>    CheckboxChanged(itemValue, value)));
+                    __builder.AddComponentParameter(9, "Enabled", Enabled);
+                    __builder.AddComponentParameter(10, "Value", isChecked);
+                    __builder.AddComponentParameter(11, "ValueChanged", EventCallback.Factory.CreateInferred<bool>(this, __value => isChecked = __value, isChecked));
+                    __builder.AddComponentParameter(12, "ValueExpression", (System.Linq.Expressions.Expression<Func<bool>>)(() => isChecked));
+                    __builder.CloseComponent();
                     __builder.CloseElement();
                     __builder.AddMarkupContent(13, "\n                ");
                     __builder.OpenElement(14, "div");

@@ -160,7 +160,7 @@ namespace Garmelin.Components
             });
         }
 
-        private void BuildAddress(RenderTreeBuilder field, Address address)
+        private void BuildAddress(RenderTreeBuilder field, SimpleAddress address)
         {
             AddTextBox(field, 10, null, address.Address1, value => address.Address1 = value, () => address.Address1);
             field.AddContent(20, " ");

@@ -354,7 +354,7 @@ namespace Garmelin.Components
 
         void RenderMemberAddress(RenderTreeBuilder builder)
         {
-            var address = selectedMember?.Addresses?.Current(a => a.Type = Address.AddressType.Home).FirstOrDefault();
+            var address = selectedMember?.Addresses?.Current(a => a.Type == Address.AddressType.Home).FirstOrDefault();
             builder.OpenElement(0, "div");
             builder.AddContent(1, address?.SummaryLineOne());
             builder.CloseElement();
@@ -501,7 +501,7 @@ namespace Garmelin.Components
             message = new Message()
             {
                 Member = selectedAuth.Member,
-                ServiceAuthorization = selectedAuth,
+                ServiceAuthorization = (ServiceAuthorizationInfo)selectedAuth,
                 Sender = new MessageUser(CurrentUser)
             };
 

@@ -2,7 +2,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Garmelin.Models;
-using Garmelin.Components.ViewModels;
 using Garmelin.Models.ViewModels;
 using Garmelin.Services;
 using Telerik.Blazor;
@@ -182,7 +181,7 @@ namespace Garmelin.Components
         private void RenderHomeAddress(RenderTreeBuilder builder)
         {
             var address = member?.Addresses?
-                .Current(a => a.Type = Address.AddressType.Home)
+                .Current(a => a.Type == Address.AddressType.Home)
                 .FirstOrDefault();
 
             builder.OpenElement(0, "div");

@@ -17,7 +17,6 @@ using System.Net.Http.Headers;
 using Microsoft.Extensions.Configuration;
 using System.Linq.Expressions;
 using Telerik.DataSource;
-using Garmelin.Components.Shared.SkeletonLoaders;
 using Telerik.FontIcons;
 using Microsoft.AspNetCore.Components.Authorization;
 

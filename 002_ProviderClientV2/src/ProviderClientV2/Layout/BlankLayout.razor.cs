@@ -9,6 +9,7 @@ namespace Garmelin.ProviderClientV2.Layout
     public class BlankLayout : LayoutComponentBase
     {
         [Inject] IStateService StateService { get; set; }
+        [Inject] IProviderAuthenticationService ProviderAuthenticationService { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -19,6 +20,8 @@ namespace Garmelin.ProviderClientV2.Layout
         {
             if (!StateService.SecurityIsLoaded())
             {
+                await ProviderAuthenticationService.Initialize();
+                StateService.CurrentUser = ProviderAuthenticationService.User;
                 await StateService.InitAsync();
             }
             await base.OnInitializedAsync();

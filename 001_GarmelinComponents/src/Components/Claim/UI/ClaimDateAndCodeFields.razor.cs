@@ -1,5 +1,6 @@
 using System.Linq;
-using Garmelin.Models.Claim;
+using Garmelin.Models;
+using static Garmelin.Models.Claim;
 using Garmelin.Common.Extensions;
 
 using Microsoft.AspNetCore.Components;

@@ -175,8 +175,8 @@ namespace Garmelin.Components.Form
                         __builder.AddComponentParameter(69, "Data", Question.Choices?.OrderBy(c => c.DisplayOrder) ?? Enumerable.Empty<Choice>());
                         __builder.AddComponentParameter(70, "TextField", new Func<Choice, string>(c => c.Text));
                         __builder.AddComponentParameter(71, "ValueField", new Func<Choice, object>(c => c.Value));
-                        __builder.AddComponentParameter(72, "Value", selectedValues);
-                        __builder.AddComponentParameter(73, "ValueChanged", EventCallback.Factory.Create<ObservableCollection<string>>(this, (ObservableCollection<string> list) => { Question.Answer = string.Join('^', list.Where(i => !string.IsNullOrEmpty(i))); }));
+                        __builder.AddComponentParameter(72, "SelectedValues", selectedValues);
+                        __builder.AddComponentParameter(73, "SelectedValuesChanged", EventCallback.Factory.Create<ObservableCollection<string>>(this, (ObservableCollection<string> list) => { Question.Answer = string.Join('^', list.Where(i => !string.IsNullOrEmpty(i))); }));
                         __builder.AddComponentParameter(74, "Enabled", Enabled);
                         __builder.CloseComponent();
                         __builder.CloseElement();

@@ -1,6 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Garmelin.Models;
-using Garmelin.Models.Claim;
+using static Garmelin.Models.Claim;
 using System.Threading.Tasks;
 using System.Linq;
 using Telerik.Blazor.Components;

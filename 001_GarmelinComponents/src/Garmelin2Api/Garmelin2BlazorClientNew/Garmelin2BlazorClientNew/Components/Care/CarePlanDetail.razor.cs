@@ -4,7 +4,9 @@ namespace Garmelin.Components
     using Models;
     using Models.ViewModels;
     using Services;
+    using Telerik.Blazor;
     using Telerik.Blazor.Components;
+    using static Garmelin.Models.Extensions;
     using Telerik.SvgIcons;
     using Microsoft.JSInterop;
     using Garmelin.Common.Extensions;
@@ -64,7 +66,7 @@ namespace Garmelin.Components
         private async Task LoadCarePlan()
         {
             var useFastApi = StateService.Settings.Configuration;
-            var carePlanResult = await ApiService.GetAsync<CarePlan>(new() { { "memberId", Member.Id } });
+            var carePlanResult = await ApiService.GetAsync<CarePlan>(new Dictionary<string, string> { { "memberId", Member.Id } });
             carePlan = carePlanResult;
             carePlanHeaderModel = new() { carePlan };
         }
@@ -136,7 +138,7 @@ namespace Garmelin.Components
             selectedStatement = null;
 
             // refresh from server
-            var carePlanResult = await ApiService.GetAsync<CarePlan>(new() { { "memberId", Member.Id } });
+            var carePlanResult = await ApiService.GetAsync<CarePlan>(new Dictionary<string, string> { { "memberId", Member.Id } });
             carePlan = carePlanResult;
         }
 
@@ -146,7 +148,7 @@ namespace Garmelin.Components
             selectedReview = null;
 
             // refresh from server
-            var carePlanResult = await ApiService.GetAsync<CarePlan>(new() { { "memberId", Member.Id } });
+            var carePlanResult = await ApiService.GetAsync<CarePlan>(new Dictionary<string, string> { { "memberId", Member.Id } });
             carePlan = carePlanResult;
         }
 
