@@ -30,7 +30,8 @@ public static class CollectionExtensions
     public static string ToQueryString<TValue>(this IDictionary<string, TValue> parameters) =>
         parameters == null ? string.Empty : string.Join("&", parameters
             .Where(p => p.Value != null)
-            .Select(p => $"{WebUtility.UrlEncode(p.Key)}={WebUtility.UrlEncode(Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture))}"));
+            .SelectMany(p => (p.Value is System.Collections.IEnumerable list && p.Value is not string ? list.Cast<object>() : new object[] { p.Value })
+                .Select(v => $"{WebUtility.UrlEncode(p.Key)}={WebUtility.UrlEncode(Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture))}")));
 
     /// <summary>Makes a new <typeparamref name="TDest"/> for each item and lets <paramref name="map"/> fill it through a dynamic view.</summary>
     public static IEnumerable<TDest> DynamicMap<TSource, TDest>(this IEnumerable<TSource> source, Action<TSource, dynamic> map)
