@@ -1,4 +1,3 @@
-using Blazored.SessionStorage;
 using Garmelin.ProviderClientV2;
 using Garmelin.Services;
 using Microsoft.AspNetCore.Components.Web;
@@ -21,12 +20,7 @@ builder.Services.AddScoped(sp =>
 });
 builder.Services.AddScoped(sp => new PublicClient(new HttpClient { BaseAddress = new Uri(apiUrl) }));
 
-builder.Services.AddScoped<NotificationService>();
-builder.Services.AddScoped<IHttpService, HttpService>();
-builder.Services.AddScoped<IApiService, ProviderApiService>();
-builder.Services.AddScoped<IStateContainer, ProviderStateContainer>();
-builder.Services.AddScoped<IProviderAuthenticationService, ProviderAuthenticationService>();
-builder.Services.AddScoped<IStateService, ProviderStateServiceV2>();
+builder.Services.AddPortalServices();
 
 builder.Services.AddOidcAuthentication(options =>
 {
@@ -35,8 +29,5 @@ builder.Services.AddOidcAuthentication(options =>
 });
 builder.Services.AddAuthorizationCore(options =>
     options.AddPolicy("ProviderPortalUser", policy => policy.RequireAuthenticatedUser()));
-
-builder.Services.AddBlazoredSessionStorage();
-builder.Services.AddTelerikBlazor();
 
 await builder.Build().RunAsync();

@@ -65,5 +65,5 @@ public enum SecureArea
     ProviderInvoices = ProviderInvoice,
     process_837encounters = Encounter,
     CmsStatus = Medicare,
-    Plan = BenefitPlan
+    Plan = CarePlan
 }
