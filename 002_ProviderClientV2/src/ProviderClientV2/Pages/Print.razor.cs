@@ -19,6 +19,8 @@ namespace Garmelin.ProviderClientV2.Pages
         public string Id { get; set; }
         [SupplyParameterFromQuery, Parameter]
         public bool ShowSignaturePageOnPrint { get; set; }
+        [SupplyParameterFromQuery, Parameter]
+        public DateTime Date { get; set; }
         [Inject]
         private NavigationManager Navigation { get; set; }
         [Inject]
@@ -55,6 +57,13 @@ namespace Garmelin.ProviderClientV2.Pages
                             content.OpenComponent<CategoryAuthorizationPrintable>(12);
                             content.AddAttribute(13, "AuthorizationId", Id);
                             content.AddAttribute(14, "CurrentUserTimeZone", currentUser.GetTimeZoneInfo());
+                            content.CloseComponent();
+                            break;
+                        case "careplanreview":
+                            content.OpenComponent<CarePlanReviewPrintable>(17);
+                            content.AddAttribute(18, "CarePlanId", Id);
+                            content.AddAttribute(19, "ReviewDate", Date);
+                            content.AddAttribute(20, "CurrentUserTimeZone", currentUser.GetTimeZoneInfo());
                             content.CloseComponent();
                             break;
                         default:

@@ -71,7 +71,7 @@ namespace Garmelin.Models.ViewModels
                 $"Take={Take}" +
                 $"&CurrentPage={CurrentPage}" +
                 $"&OrderBy={this.OrderBy}" +
-                $"&SearchString={this.SearchString}" +
+                $"&SearchString={System.Web.HttpUtility.UrlEncode(this.SearchString)}" +
                 $"&Modifier={this.Modifier}" +
                 $"&MemberId={this.MemberId}" +
                 $"&StartDate={this.StartDate?.ToShortDateString()}" +
