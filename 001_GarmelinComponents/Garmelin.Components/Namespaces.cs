@@ -1,3 +1,4 @@
-// MemberComboBox imports these namespaces; nothing it uses lives in them.
+// Namespaces some components import and use nothing from (MemberComboBox: Account, Config; PaymentBatchComboBox: Helpers).
 namespace Garmelin.Models.Account { }
 namespace Garmelin.Models.Config { }
+namespace Garmelin.Common.Helpers { }

@@ -13,7 +13,7 @@ public class ServiceAuthorizationSelect : ComponentBase
 	protected override void BuildRenderTree(RenderTreeBuilder builder)
 	{
 		builder.OpenComponent<CheckboxList<ServiceAuthorization>>(0);
-		builder.AddAttribute(1, "Items", ServiceAuthorizations);
+		builder.AddAttribute(1, "Data", ServiceAuthorizations);
 		builder.CloseComponent();
 	}
 }
