@@ -540,7 +540,7 @@ namespace Garmelin.Components
 
             var enrollmentDateTimeModel = newRecord.EnrollmentDate ?? Enrollment.ActiveDate;
             
-            var memberEnrollmentStatus = await ApiService.GetAsync<Enrollment, MemberEnrollmentStatusModel>(new() { { "enrollmentDate", enrollmentDateTimeModel.ToShortDateString() } }, "rpcrequired");
+            var memberEnrollmentStatus = await ApiService.GetAsync<Enrollment, MemberEnrollmentStatusModel>(new Dictionary<string, string> { { "enrollmentDate", enrollmentDateTimeModel.ToShortDateString() } }, "rpcrequired");
             if (memberEnrollmentStatus?.RpcRequired ?? false)
             {
                 this.newRecord.Status = MedicareDataRecordStatus.RpcRequired;

@@ -689,7 +689,7 @@ namespace Garmelin.Components
             ((Medication)args.Item).Sequence -= 3;
             ResetSequenceNumbers();
             await SetGridSort();
-            _ = await ApiService.PutAsync(medicationList, showSuccess: true);
+            _ = await ApiService.PutAsync(medicationList, suppressSuccessNotification: false);
         }
 
         private async Task MoveMedicationDown(GridCommandEventArgs args)
@@ -697,7 +697,7 @@ namespace Garmelin.Components
             ((Medication)args.Item).Sequence += 3;
             ResetSequenceNumbers();
             await SetGridSort();
-            _ = await ApiService.PutAsync(medicationList, showSuccess: true);
+            _ = await ApiService.PutAsync(medicationList, suppressSuccessNotification: false);
         }
 
         private async Task SetGridSort()
@@ -837,12 +837,12 @@ namespace Garmelin.Components
 
         private async Task LoadPharmacies()
         {
-            this.pharmacies = await ApiService.GetListAsync<Pharmacy, MedicationPharmacyModel>(viewName: "medications");
+            this.pharmacies = await ApiService.GetListAsync<Pharmacy, MedicationPharmacyModel>(action: "medications");
         }
 
         private async Task LoadPrescribers()
         {
-            this.prescribers = await ApiService.GetListAsync<Prescriber, MedicationPrescriberModel>(viewName: "medications");
+            this.prescribers = await ApiService.GetListAsync<Prescriber, MedicationPrescriberModel>(action: "medications");
         }
 
         private void SelectPharmacy(object value)
