@@ -8,3 +8,16 @@ public class ServiceResult<T>
     public bool Successful { get; set; }
     public string Message { get; set; }
 }
+
+/// <summary>A submission batch with its return (CareStatusDialog's submission history).</summary>
+public class SubmissionViewModel
+{
+    public int BatchIdentifier { get; set; }
+    public DateTime TransferDate { get; set; }
+    public SubmissionStatus Status { get; set; }
+    public SubmissionReturn Return { get; set; }
+
+    /// <summary>The return records about one source record.</summary>
+    public IEnumerable<SubmissionReturnRecord> GetReturnRecords(string sourceId) =>
+        Return?.Records?.Where(r => r.SourceId == sourceId) ?? [];
+}
