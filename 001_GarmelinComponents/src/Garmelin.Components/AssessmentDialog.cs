@@ -54,7 +54,7 @@ public class AssessmentDialog : MComponent
         __builder.AddComponentParameter(1, "Draggable", false);
         __builder.AddComponentParameter(2, "Modal", true);
         __builder.AddComponentParameter(3, "Width", "480px");
-        __builder.AddComponentParameter(4, "Visible", true);
+        __builder.AddComponentParameter(4, "Visible", Visible);
         __builder.AddAttribute(5, "WindowTitle", (RenderFragment)((__builder2) => {
             __builder2.AddContent(6, "New Assessment");
         }));
@@ -123,12 +123,12 @@ public class AssessmentDialog : MComponent
         __builder.CloseComponent();
     }
 
-    async Task<Form> LoadForm()
+    async Task<Models.Form> LoadForm()
     {
         if (copyForwardPreviousAssessment && showCopyForwardCheckbox)
         {
             // Load the selected form and its type
-            Form selectedForm = await ApiService.GetAsync<Form>(selectedFormId);
+            Models.Form selectedForm = await ApiService.GetAsync<Models.Form>(selectedFormId);
             FormType selectedFormType = StateService.Settings.FormTypeList.Find(f => f.Id == selectedFormId);
 
             // Find the most recent assessment for this form type
@@ -140,11 +140,11 @@ public class AssessmentDialog : MComponent
                 .FirstOrDefault();
 
             Assessment previousAssessment = await ApiService.GetAsync<Assessment>(previousAssessmentformId);
-            Form previousForm = previousAssessment.Form;
+            Models.Form previousForm = previousAssessment.Form;
 
             return selectedForm.ApplyCopyForwardBehavior(previousForm);
         }
-        else return await ApiService.GetAsync<Form>(selectedFormId);
+        else return await ApiService.GetAsync<Models.Form>(selectedFormId);
     }
 
     async Task LookupAssessments()
