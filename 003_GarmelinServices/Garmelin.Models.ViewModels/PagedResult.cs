@@ -5,6 +5,7 @@ public class PagedResult<T>
 {
     public IEnumerable<T> Data { get; set; } = new List<T>();
     public int TotalCount { get; set; }
+    public Aggregation Aggregation { get; set; }
 }
 
 public static class PagedResult

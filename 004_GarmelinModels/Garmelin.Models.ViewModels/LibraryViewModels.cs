@@ -21,3 +21,15 @@ public class SubmissionViewModel
     public IEnumerable<SubmissionReturnRecord> GetReturnRecords(string sourceId) =>
         Return?.Records?.Where(r => r.SourceId == sourceId) ?? [];
 }
+
+/// <summary>Totals a search computes over all its matches (MonthlyBalanceSummaryGrid's per-source totals).</summary>
+public class Aggregation
+{
+    public List<DecimalAggregate> DecimalAggregates { get; set; } = new();
+}
+
+public class DecimalAggregate
+{
+    public string FieldName { get; set; }
+    public decimal Value { get; set; }
+}

@@ -170,7 +170,7 @@ namespace Garmelin.Components
                         __builder3.AddAttribute(63, "ValueExpression", (System.Linq.Expressions.Expression<System.Func<string>>)(() => MonthlyBalance.PaymentSource.Id));
                         __builder3.AddAttribute(64, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, delegate(string value)
                             {
-                                MonthlyBalance.PaymentSource = PaymentSources.Find(p => p.Id == value);
+                                MonthlyBalance.PaymentSource = (PaymentSourceInfo)PaymentSources.Find(p => p.Id == value);
                             }));
                         __builder3.AddComponentParameter(65, "Class", "garmelin-dropdownlist");
                         __builder3.AddComponentParameter(66, "Width", "200px");

@@ -82,6 +82,7 @@ namespace Garmelin.Components
 
         private void AssignBenefitPlan(object value)
         {
+            Authorization.BenefitPlan = benefitPlans.FirstOrDefault(p => p.Id == selectedBenefitPlanId);
             LoadBenefitCategories();
         }
 

@@ -192,7 +192,7 @@ public class MonthlyBalanceSummaryGrid : ComponentBase
         this.parameters.Take = this.PageSize;
         this.parameters.ShowInactiveMembers = true;
 
-        var result = await this.ApiService.SearchPagedAsync<MonthlyBalance, MonthlyBalanceSummary>(this.parameters, endpoint: "Summaries");
+        var result = await this.ApiService.SearchPagedAsync<MonthlyBalance, MonthlyBalanceSummary>(this.parameters, action: "Summaries");
         args.Data = result.Data;
         args.Total = result.TotalCount;
 
