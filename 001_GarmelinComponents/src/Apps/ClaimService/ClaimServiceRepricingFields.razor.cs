@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Garmelin.Common.Extensions;
-using Garmelin.Models.Claim;
+using static Garmelin.Models.Claim;
 using Garmelin.Models.ViewModels.ClaimRepricing;
 using Microsoft.AspNetCore.Components;
 using Newtonsoft.Json;
