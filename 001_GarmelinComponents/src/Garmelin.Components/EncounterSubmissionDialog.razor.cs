@@ -1,5 +1,5 @@
 using Garmelin.Models;
-using Garmelin.Models.Claim;
+using static Garmelin.Models.Claim;
 using Microsoft.AspNetCore.Components;
 using System.Collections.Generic;
 using System.Linq;

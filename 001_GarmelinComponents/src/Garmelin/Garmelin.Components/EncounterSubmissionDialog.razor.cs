@@ -1,14 +1,14 @@
 using Garmelin.Components.Common;
 using Garmelin.Models;
 using Garmelin.Services;
-using Garmelin.Models.Claim;
+using static Garmelin.Models.Claim;
 using Microsoft.AspNetCore.Components;
 using Telerik.Blazor;
 using Telerik.Blazor.Components;
 using Telerik.FontIcons;
 using Telerik.SvgIcons;
-using Garmelin.Models.Extensions;
-using Garmelin.Common.Extensions.StringExtensions;
+using static Garmelin.Models.Extensions;
+using static Garmelin.Common.Extensions.StringExtensions;
 
 namespace Garmelin.Components;
 
@@ -75,7 +75,7 @@ public partial class EncounterSubmissionDialog : MComponent
 	protected override void OnInitialized()
 	{
 		statusChange = EncounterSubmission.Status;
-		encounterExclusionReasons = EnumModelExtensions.GetEnumModels<EncounterExclusionReason>(false);
+		encounterExclusionReasons = Extensions.GetEnumModels<EncounterExclusionReason>(false);
 
 		base.OnInitialized();
 	}
