@@ -29,6 +29,8 @@ public partial class Api(JsonStore store, ILogger<Api> log)
         else if (seg.Count > 2) (id, action) = (seg[1], seg[2]);
         var key = $"{method} {type}{(id != null ? "/{id}" : "")}{(action != null ? "/" + action : "")}".ToLowerInvariant();
 
+        if (await Library2(ctx, key, q) is { } library2) return library2;
+        if (await Library1(ctx, key, id, q) is { } library1) return library1;
         switch (key)
         {
             case "get system/connect": return Results.Text("OKAY");
@@ -47,7 +49,7 @@ public partial class Api(JsonStore store, ILogger<Api> log)
             case "get member/bybillingprovider":
                 var linked = MembersOf(q["billingProviderId"]);
                 return Ok(Arr(store.Filter(type, store.All(type).Where(m => linked.Contains(Js.Str(m["id"])!)), q, "billingProviderId").Select(MemberSearch)));
-            case "get member" when q.ContainsKey("memberId"):
+            case "get member" when q.ContainsKey("selectedBillingProviderId"):
                 var member = store.Find(type, q["memberId"]);
                 var bp = q["selectedBillingProviderId"].ToString();
                 return Ok(member != null && (bp == "" || MembersOf(bp).Contains(Js.Str(member["id"])!)) ? member.DeepClone() : null);

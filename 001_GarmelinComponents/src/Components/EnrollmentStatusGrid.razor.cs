@@ -226,12 +226,13 @@ namespace Garmelin.Components
         }
 
         // Command delete handler
-        private void DeleteHandler(GridCommandEventArgs args)
+        private async Task DeleteHandler(GridCommandEventArgs args)
         {
             var item = args.Item as EnrollmentStatus;
             StatusDateCollection.Remove(item);
             StatusList = new ObservableCollection<EnrollmentStatus>(StatusDateCollection?.Items);
             Console.WriteLine("Delete event is fired.");
+            await StatusListChanged.InvokeAsync(StatusList);
         }
 
         private async Task SaveSubmit()

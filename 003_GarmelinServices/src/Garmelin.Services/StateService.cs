@@ -27,7 +27,7 @@ namespace Garmelin.Services
         public int SelectedMemberDetailTabIndex { get => SyncSessionStorage.GetItem<int>(nameof(SelectedMemberDetailTabIndex)); set => SyncSessionStorage.SetItem<int>(nameof(SelectedMemberDetailTabIndex), value); }
         public Queue<SelectedMemberModel> RecentMembers { get => SyncSessionStorage.GetItem<Queue<SelectedMemberModel>>(nameof(RecentMembers)) ?? new Queue<SelectedMemberModel>(); }
         public List<SelectedMemberModel> PinnedMembers { get => SyncSessionStorage.GetItem<List<SelectedMemberModel>>(nameof(PinnedMembers)) ?? new List<SelectedMemberModel>(); }
-        public SelectedBillingProvider SelectedBillingProvider { get => null; }
+        public SelectedBillingProvider SelectedBillingProvider { get => SyncSessionStorage.GetItem<SelectedBillingProvider>(nameof(SelectedBillingProvider)); }
         public AuthenticatedProviderUser CurrentUser { get; set; }
 
         public event Action OnChange;

@@ -175,6 +175,7 @@ namespace Telerik.Blazor.Components
 #pragma warning disable BL0005 // generated columns are plain descriptions, never rendered as components
         List<GridColumn> AutoColumns() => autoColumns ??= typeof(TItem).GetProperties()
             .Where(p => p.CanRead && p.GetIndexParameters().Length == 0 && GridData.IsSimple(p.PropertyType))
+            .Where(p => p.GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), true).OfType<System.ComponentModel.DataAnnotations.DisplayAttribute>().FirstOrDefault()?.GetAutoGenerateField() != false)
             .Select(p => new GridColumn { Field = p.Name, Editable = p.SetMethod?.IsPublic == true }).ToList();
 #pragma warning restore BL0005
 
