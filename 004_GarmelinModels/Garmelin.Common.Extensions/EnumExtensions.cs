@@ -1,6 +1,3 @@
-using System.ComponentModel.DataAnnotations;
-using System.Reflection;
-
 namespace Garmelin.Common.Extensions;
 
 public static class EnumExtensions
@@ -8,8 +5,7 @@ public static class EnumExtensions
     /// <summary>The enum's display name, made plural when <paramref name="count"/> is not one ("Hours").</summary>
     public static string GetDisplayName(this Enum value, decimal count)
     {
-        var name = value.ToString();
-        name = value.GetType().GetField(name)?.GetCustomAttribute<DisplayAttribute>()?.Name ?? name;
+        var name = Garmelin.Models.Extensions.GetDisplayName(value);
         return count == 1 || name.EndsWith("s") ? name : name + "s";
     }
 }

@@ -1,7 +1,8 @@
 // Stands in for the Garmelin API server: the ApiService routes (GET {Type}[/{id}][/{action}], PUT/POST {Type}[/{action}], DELETE {Type}/{id})
 // answered from the JSON store, with named handlers only where an action has behaviour of its own.
-using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
+using Garmelin.Models;
 
 namespace GarmelinApi;
 
@@ -10,12 +11,6 @@ public partial class Api(JsonStore store, ILogger<Api> log)
     // Types whose GET {Type}?{key}= answers one document (GetAsync<T>(parameters)) rather than a list.
     static readonly Dictionary<string, string> Singles = new(StringComparer.OrdinalIgnoreCase)
         { ["careplan"] = "memberId", ["medicationlist"] = "memberId", ["backupplan"] = "memberId" };
-    static readonly string[] UnitNames = ["Unit", "15 Minute", "Hour", "Half Day", "Day", "Month", "Minute", "Mile", "Item", "Service"];
-
-    /// <summary>A member's number in the models' enum, else the fallback.</summary>
-    static int E(string enumName, string member, int fallback) => Enums.Get(enumName)?.GetValueOrDefault(member) is int v ? v : fallback;
-    static string? EName(string enumName, string? number) =>
-        Enums.Get(enumName)?.FirstOrDefault(p => p.Value.ToString() == number).Key ?? number;
 
     public async Task<IResult> Handle(HttpContext ctx, string path)
     {
@@ -35,13 +30,13 @@ public partial class Api(JsonStore store, ILogger<Api> log)
         {
             case "get system/connect": return Results.Text("OKAY");
             case "get system/getsettings": return Raw(Settings());
-            case "put system/clientlogevent" or "post system/clientlogevent":
+            case "put system/clientlogevent":
                 log.LogWarning("Client log event: {Event}", await new StreamReader(ctx.Request.Body).ReadToEndAsync());
                 return Ok();
             case "get provideruser/getprovideruser": return Raw(ProviderUserFor(ctx, q["email"]));
             case "get provideruser/providerportaluserexists":
-                return Raw(JsonValue.Create(ProviderUser(q["email"]) is { } pu && !Js.Bool(pu["inActive"])));
-            case "get provideruser/getsecurearealist": return Raw(SecureAreas(ProviderUser(q["email"])));
+                return Raw(JsonValue.Create(store.ByEmail("ProviderUser", q["email"]) is { } pu && !Js.Bool(pu["inActive"])));
+            case "get provideruser/getsecurearealist": return Raw(SecureAreas(store.ByEmail("ProviderUser", q["email"])));
             case "get appuser/getsecurearealist": return Raw(SecureAreas(null));
             case "get appuser/byids":
                 var ids = q["appUserIds"].SelectMany(v => v!.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)).ToList();
@@ -74,7 +69,7 @@ public partial class Api(JsonStore store, ILogger<Api> log)
             // Issue 7 (claims, payments, invoices, EOPs): Billing.cs.
             case "get claim": return List(type, store.All(type).Where(c => BatchIs(c, "adjudicationBatch", q["claimBatchId"]) && BatchIs(c, "paymentBatch", q["paymentBatchId"])), q, "claimBatchId", "paymentBatchId");
             case "get providerinvoice":
-                return List(type, store.All(type).Where(i => q["rejectedOnly"] != "True" && q["rejectedOnly"] != "true" || Js.Str(i["status"]) == E("ProviderInvoiceStatus", "Rejected", 2).ToString()), q);
+                return List(type, store.All(type).Where(i => q["rejectedOnly"] != "True" && q["rejectedOnly"] != "true" || Js.Str(i["status"]) == ((int)ProviderInvoiceStatus.Rejected).ToString()), q);
             case "post providerinvoice" when ctx.Request.HasFormContentType: return await ImportInvoice(ctx);
             case "get providerinvoice/{id}/download": return Download(type, id!);
             case "get providerinvoice/{id}/downloadresultfile": return ResultFile(id!);
@@ -143,16 +138,9 @@ public partial class Api(JsonStore store, ILogger<Api> log)
     {
         var parts = ctx.Request.Headers.Authorization.ToString().Split(' ').Last().Split('.');
         if (parts.Length != 3) return null;
-        try
-        {
-            var p = parts[1].Replace('-', '+').Replace('_', '/');
-            return Js.Str(JsonNode.Parse(Convert.FromBase64String(p.PadRight(p.Length + (4 - p.Length % 4) % 4, '=')))?["email"]);
-        }
+        try { return Js.Str(JsonNode.Parse(SignIn.UnB64(parts[1]))?["email"]); }
         catch (Exception) { return null; }
     }
-
-    JsonObject? ProviderUser(string? email) => string.IsNullOrEmpty(email) ? null :
-        store.All("ProviderUser").FirstOrDefault(u => string.Equals(Js.Str(u["email"]), email, StringComparison.OrdinalIgnoreCase));
 
     JsonObject Settings()
     {
@@ -164,7 +152,7 @@ public partial class Api(JsonStore store, ILogger<Api> log)
 
     JsonNode? ProviderUserFor(HttpContext ctx, string? email)
     {
-        if (ProviderUser(email) is not { } u) return null;
+        if (store.ByEmail("ProviderUser", email) is not { } u) return null;
         var bps = u["billingProviders"]?.DeepClone() as JsonArray ?? [];
         return new JsonObject
         {
@@ -183,17 +171,17 @@ public partial class Api(JsonStore store, ILogger<Api> log)
             ? [new JsonObject { ["secureArea"] = "*", ["accessLevel"] = "*" }]
             : (user["userRoleIds"] as JsonArray ?? []).Select(r => store.Find("UserRole", Js.Str(r)))
                 .SelectMany(r => (r?["secureAreaAccessesList"] as JsonArray ?? []).OfType<JsonObject>()).ToList();
-        var pairs = entries.SelectMany(e => EnumValues("SecureArea", Js.Str(e["secureArea"]), 64)
-            .SelectMany(a => EnumValues("AccessLevel", Js.Str(e["accessLevel"]), 16).Select(l => (a, l)))).Distinct();
+        var pairs = entries.SelectMany(e => EnumValues("SecureArea", Js.Str(e["secureArea"]))
+            .SelectMany(a => EnumValues("AccessLevel", Js.Str(e["accessLevel"])).Select(l => (a, l)))).Distinct();
         return new JsonArray(pairs.Select(p => (JsonNode)new JsonObject { ["secureArea"] = p.a, ["accessLevel"] = p.l }).ToArray());
     }
 
-    IEnumerable<int> EnumValues(string enumName, string? value, int allCount)
+    IEnumerable<int> EnumValues(string enumName, string? value)
     {
-        var members = Enums.Get(enumName);
+        var members = Enums.Get(enumName)!;
         if (int.TryParse(value, out var n)) return [n];
-        if (value == "*") return members?.Values.Distinct() ?? Enumerable.Range(0, allCount);
-        if (members != null && value != null && members.TryGetValue(value, out var v)) return [v];
+        if (value == "*") return members.Values.Distinct();
+        if (value != null && members.TryGetValue(value, out var v)) return [v];
         log.LogWarning("{Enum} has no member {Value}", enumName, value);
         return [];
     }
@@ -229,9 +217,9 @@ public partial class Api(JsonStore store, ILogger<Api> log)
         };
     }
 
-    static bool Approved(JsonNode? f) => Js.Prop(f, "status") is not JsonValue v || Js.Str(v) == E("FrequencyStatus", "Approved", 2).ToString();
+    static bool Approved(JsonNode? f) => Js.Prop(f, "status") is not JsonValue v || Js.Str(v) == ((int)FrequencyStatus.Approved).ToString();
 
-    static readonly string Stopped = E("FrequencyChangeType", "Stopped", 3).ToString();
+    static readonly string Stopped = ((int)FrequencyChangeType.Stopped).ToString();
 
     static IEnumerable<JsonObject> Frequencies(JsonObject sa) => (sa["frequency"] as JsonArray ?? []).OfType<JsonObject>();
 
@@ -241,15 +229,6 @@ public partial class Api(JsonStore store, ILogger<Api> log)
     {
         var (start, end, mod) = (Js.Str(Js.Prop(c, "procedureCodeStart")), Js.Str(Js.Prop(c, "procedureCodeEnd")), Js.Str(Js.Prop(c, "modifier")));
         return $"{Js.Str(Js.Prop(c, "description"))} ({start}{(start == end || end == null ? "" : " - " + end)})" + (string.IsNullOrEmpty(mod) ? "" : $" ({mod})");
-    }
-
-    static string FrequencyDisplay(JsonNode? f)
-    {
-        if (f == null) return "";
-        if (!Approved(f)) return "Denied";
-        if (Js.Str(Js.Prop(f, "change")) == Stopped) return "Stopped";
-        int.TryParse(Js.Str(Js.Prop(f, "inputUnitDefinition")), out var unit);
-        return $"{Js.Str(Js.Prop(f, "inputUnitCount"))} {UnitNames.ElementAtOrDefault(unit)} per {EName("FrequencyInterval", Js.Str(Js.Prop(f, "inputInterval")))}";
     }
 
     /// <summary>A service authorization with what its list models add (ServiceAuthorizationProviderModel, ServiceAuthorizationSearchModel).</summary>
@@ -263,7 +242,7 @@ public partial class Api(JsonStore store, ILogger<Api> log)
         (v["serviceDisplay"], v["codeRangeDisplay"], v["providerName"], v["providerDisplay"]) = (code, code, provider, provider);
         v["codeRangeProviderDisplay"] = $"{code} - {provider}";
         v["latestApprovedFrequency"] = latest?.DeepClone();
-        v["frequencyDisplay"] = FrequencyDisplay(latest);
+        v["frequencyDisplay"] = latest.Deserialize<AuthorizationFrequency>(Js.Web).GetFrequencyDisplay();
         v["providerStatus"] = latest?["providerStatus"]?.DeepClone();
         v["status"] = latest != null ? "Approved" : "Denied";
         v["startDate"] = approved.FirstOrDefault()?["effectiveDate"]?.DeepClone();
@@ -276,7 +255,7 @@ public partial class Api(JsonStore store, ILogger<Api> log)
         var v = ServiceAuthView(sa);
         return new JsonObject
         {
-            ["authorizationType"] = E("AuthorizationType", "ServiceAuthorization", 2), ["authorizationId"] = Js.Str(sa["id"]), ["authorizationShortId"] = Js.ShortId(Js.Str(sa["id"])!), ["memberNameId"] = MemberNameId(sa["member"]),
+            ["authorizationType"] = (int)AuthorizationType.ServiceAuthorization, ["authorizationId"] = Js.Str(sa["id"]), ["authorizationShortId"] = Js.ShortId(Js.Str(sa["id"])!), ["memberNameId"] = MemberNameId(sa["member"]),
             ["type"] = $"{v["serviceDisplay"]} <br /> {v["frequencyDisplay"]}", ["providerName"] = Js.Str(v["providerName"]), ["fromDate"] = v["startDate"]?.DeepClone(),
             ["toDate"] = v["stopDate"]?.DeepClone(), ["authorizationNumber"] = Js.Str(sa["authorizationNumber"]),
             ["codeModifierStandardRemark"] = $"{Js.Str(Js.Path(sa, "codeRange.procedureCodeStart"))} | {Js.Str(Js.Path(sa, "codeRange.modifier"))} | {Js.Str(Js.Path(v["latestApprovedFrequency"], "standardizedRemark.code"))}",
@@ -287,7 +266,7 @@ public partial class Api(JsonStore store, ILogger<Api> log)
 
     static JsonObject CategoryAuthModel(JsonObject a) => new()
     {
-        ["authorizationType"] = E("AuthorizationType", "Authorization", 1), ["authorizationId"] = Js.Str(a["id"]), ["authorizationShortId"] = Js.ShortId(Js.Str(a["id"])!), ["memberNameId"] = MemberNameId(a["member"]),
+        ["authorizationType"] = (int)AuthorizationType.Authorization, ["authorizationId"] = Js.Str(a["id"]), ["authorizationShortId"] = Js.ShortId(Js.Str(a["id"])!), ["memberNameId"] = MemberNameId(a["member"]),
         ["providerName"] = Js.Str(Js.Path(a, "provider.name")), ["type"] = string.Join(", ", (a["benefitCategoryNames"] as JsonArray ?? []).Select(Js.Str)),
         ["fromDate"] = a["fromDate"]?.DeepClone(), ["toDate"] = a["toDate"]?.DeepClone(), ["authorizationNumber"] = Js.Str(a["authorizationNumber"]), ["notes"] = Js.Str(a["notes"])
     };
@@ -298,7 +277,7 @@ public partial class Api(JsonStore store, ILogger<Api> log)
         lock (store.Sync)
         {
             if (store.Find("ServiceAuthorization", id) is not { } sa || LatestApproved(sa) is not { } f) return Fail($"Service authorization {id} not found.");
-            f["providerStatus"] = E("ProviderAuthStatus", accept ? "Accepted" : "Declined", accept ? 1 : 3);
+            f["providerStatus"] = (int)(accept ? ProviderAuthStatus.Accepted : ProviderAuthStatus.Declined);
             f["providerStatusApprovedDate"] = DateTime.UtcNow;
             f["providerStatusApprovedUser"] = caller ?? "provider";
             sa["updatedDate"] = DateTime.UtcNow;

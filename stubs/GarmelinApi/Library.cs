@@ -49,7 +49,7 @@ public partial class Api
         return null;
     }
 
-    JsonObject? AppUserInfo(string? email) => store.All("AppUser").FirstOrDefault(u => string.Equals(Js.Str(u["email"]), email, StringComparison.OrdinalIgnoreCase)) is { } u
+    JsonObject? AppUserInfo(string? email) => store.ByEmail("AppUser", email) is { } u
         ? new JsonObject { ["id"] = Js.Str(u["id"]), ["firstName"] = Js.Str(u["firstName"]), ["lastName"] = Js.Str(u["lastName"]), ["email"] = Js.Str(u["email"]), ["specialty"] = Js.Str(u["specialty"]) }
         : null;
 

@@ -1,5 +1,5 @@
 // Stands in for the Garmelin API server (under api/providerclient/ for the portal and api/ for the admin side) and the sign-in server.
-// Settings (appsettings.json): Urls (localhost:5080), PortalOrigin (CORS), Pace (the PACE plan is current), SeedFile.
+// Settings (appsettings.json): Urls (localhost:5080), PortalOrigin (CORS), Pace (the PACE plan is current).
 
 namespace GarmelinApi;
 
@@ -11,8 +11,7 @@ public class Program
         var config = builder.Configuration;
         builder.Services.AddSingleton(_ =>
         {
-            var seed = config["SeedFile"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json");
-            var store = new JsonStore(File.Exists(seed) ? seed : Path.Combine(builder.Environment.ContentRootPath, "seed.json"));
+            var store = new JsonStore(Path.Combine(AppContext.BaseDirectory, "seed.json"));
             if (config.GetValue<bool>("Pace"))
                 foreach (var plan in store.All("BenefitPlan").Where(p => Js.Str(p["name"]) == "PACE")) plan["endDate"] = null;
             return store;

@@ -17,7 +17,7 @@ public class SignIn(JsonStore store)
 
     static string Issuer(HttpRequest r) => $"{r.Scheme}://{r.Host}{r.PathBase}";
     static string B64(byte[] b) => Convert.ToBase64String(b).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-    static byte[] UnB64(string s) => Convert.FromBase64String(s.Replace('-', '+').Replace('_', '/').PadRight(s.Length + (4 - s.Length % 4) % 4, '='));
+    internal static byte[] UnB64(string s) => Convert.FromBase64String(s.Replace('-', '+').Replace('_', '/').PadRight(s.Length + (4 - s.Length % 4) % 4, '='));
 
     public void Map(WebApplication app)
     {
@@ -70,9 +70,10 @@ public class SignIn(JsonStore store)
                 return Results.Json(new JsonObject { ["error"] = "invalid_grant" }, statusCode: 400);
             var user = store.Find("ProviderUser", c["sub"])!;
             var claims = Claims(user, Issuer(r), c.GetValueOrDefault("client_id"));
-            var access = Sign(claims.Also("scope", c.GetValueOrDefault("scope") ?? "openid"));
+            var access = claims.DeepClone().AsObject();
+            access["scope"] = c.GetValueOrDefault("scope") ?? "openid";
             if (c.TryGetValue("nonce", out var nonce)) claims["nonce"] = nonce;
-            return Results.Json(new JsonObject { ["access_token"] = access, ["token_type"] = "Bearer", ["expires_in"] = 3600, ["scope"] = c.GetValueOrDefault("scope"), ["id_token"] = Sign(claims) });
+            return Results.Json(new JsonObject { ["access_token"] = Sign(access), ["token_type"] = "Bearer", ["expires_in"] = 3600, ["scope"] = c.GetValueOrDefault("scope"), ["id_token"] = Sign(claims) });
         });
         app.MapMethods("/connect/userinfo", ["GET", "POST"], (HttpRequest r) =>
         {
@@ -92,8 +93,7 @@ public class SignIn(JsonStore store)
     }
 
     /// <summary>The provider user with this email; inactive ones may sign in too (the portal then refuses them).</summary>
-    JsonObject? User(string? email) => string.IsNullOrWhiteSpace(email) ? null :
-        store.All("ProviderUser").FirstOrDefault(u => string.Equals(Js.Str(u["email"]), email.Trim(), StringComparison.OrdinalIgnoreCase));
+    JsonObject? User(string? email) => store.ByEmail("ProviderUser", email?.Trim());
 
     IResult Issue(Dictionary<string, string> q, JsonObject user)
     {
@@ -158,9 +158,4 @@ public class SignIn(JsonStore store)
         }
         catch (FormatException) { return null; }
     }
-}
-
-static class JsonObjectExtensions
-{
-    public static JsonObject Also(this JsonObject o, string key, string value) { var c = o.DeepClone().AsObject(); c[key] = value; return c; }
 }

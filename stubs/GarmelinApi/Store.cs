@@ -38,6 +38,10 @@ public class JsonStore
     public JsonObject? Find(string type, string? id) =>
         id == null ? null : All(type).FirstOrDefault(d => Js.SameId(Js.Str(d["id"]), id));
 
+    /// <summary>The first document of the type whose email is this one (case aside); none for no email.</summary>
+    public JsonObject? ByEmail(string type, string? email) => string.IsNullOrEmpty(email) ? null :
+        All(type).FirstOrDefault(d => string.Equals(Js.Str(d["email"]), email, StringComparison.OrdinalIgnoreCase));
+
     public byte[]? File(string id) { lock (Sync) return files.GetValueOrDefault(id); }
 
     public string Put(string type, JsonObject doc, byte[]? file = null)

@@ -1,9 +1,6 @@
 // Stands in for Telerik UI for Blazor (not served by NuGet): helpers shared by the stand-in components.
-using System.Collections;
-using System.Collections.Concurrent;
 using System.Globalization;
 using System.Linq.Expressions;
-using System.Reflection;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 
@@ -13,8 +10,6 @@ namespace Telerik.Blazor.Components
 
     internal static class Util
     {
-        static readonly ConcurrentDictionary<(Type, string), PropertyInfo> props = new();
-
         // Inline looks, so windows and popups are usable without a theme stylesheet.
         public const string Overlay = "position:fixed;inset:0;background:rgba(0,0,0,.35);";
         public const string Panel = "background:#fff;color:#212529;border:1px solid #c8c8c8;border-radius:4px;box-shadow:0 4px 16px rgba(0,0,0,.25);";
@@ -39,17 +34,7 @@ namespace Telerik.Blazor.Components
             if (ec != null && expr != null) ec.NotifyFieldChanged(FieldIdentifier.Create(expr));
         }
 
-        public static object Prop(object item, string field)
-        {
-            if (item == null || string.IsNullOrEmpty(field)) return item;
-            foreach (var name in field.Split('.'))
-            {
-                if (item == null) return null;
-                var p = props.GetOrAdd((item.GetType(), name), k => k.Item1.GetProperty(k.Item2));
-                item = p?.GetValue(item);
-            }
-            return item;
-        }
+        public static object Prop(object item, string field) => string.IsNullOrEmpty(field) ? item : GridData.Get(item, field);
 
         public static string Text(object item, string field) => Convert.ToString(Prop(item, field), CultureInfo.CurrentCulture);
 
@@ -78,7 +63,5 @@ namespace Telerik.Blazor.Components
 
         // An emptied date input leaves a non-nullable value as it was.
         public static bool KeepsValue<T>(DateTime? d) => d == null && default(T) != null;
-
-        public static IEnumerable<object> Items(IEnumerable data) => data?.Cast<object>() ?? Enumerable.Empty<object>();
     }
 }

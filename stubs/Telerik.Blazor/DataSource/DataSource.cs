@@ -4,24 +4,18 @@ namespace Telerik.DataSource
 {
     public enum ListSortDirection { Ascending, Descending }
 
-    public enum FilterOperator { Contains }
-
-    public enum FilterCompositionLogicalOperator { And, Or }
-
     public interface IFilterDescriptor { }
 
     public class FilterDescriptor : IFilterDescriptor
     {
         public string Member { get; set; }
-        public FilterOperator Operator { get; set; }
         public object Value { get; set; }
     }
 
     // The grid's search box sends one of these: the search text against each string column, joined by Or.
     public class CompositeFilterDescriptor : IFilterDescriptor
     {
-        public FilterCompositionLogicalOperator LogicalOperator { get; set; }
-        public IList<IFilterDescriptor> FilterDescriptors { get; set; } = new List<IFilterDescriptor>();
+        public IList<IFilterDescriptor> FilterDescriptors { get; } = new List<IFilterDescriptor>();
     }
 
     public class SortDescriptor

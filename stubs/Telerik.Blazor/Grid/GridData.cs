@@ -1,5 +1,5 @@
 // Stand-in for Telerik UI for Blazor (not served by NuGet): reading, writing, formatting, sorting and filtering
-// item values by field path ("A.B"), as the grid and list view need.
+// item values by field path ("A.B"), as the grid and the list components need.
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -108,8 +108,7 @@ namespace Telerik.Blazor.Components
             switch (filter)
             {
                 case CompositeFilterDescriptor c:
-                    return c.LogicalOperator == FilterCompositionLogicalOperator.Or
-                        ? c.FilterDescriptors.Any(f => Matches(item, f)) : c.FilterDescriptors.All(f => Matches(item, f));
+                    return c.FilterDescriptors.Any(f => Matches(item, f));
                 case FilterDescriptor f:
                     var text = Convert.ToString(Get(item, f.Member), CultureInfo.CurrentCulture) ?? "";
                     var search = Convert.ToString(f.Value, CultureInfo.CurrentCulture) ?? "";

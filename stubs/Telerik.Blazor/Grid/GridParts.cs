@@ -104,7 +104,7 @@ namespace Telerik.Blazor.Components
             if (Grid == null || (Row != null && Grid.InEdit(Row) != ShowInEdit)) return;
             b.OpenElement(0, "button");
             b.AddAttribute(1, "type", "button");
-            b.AddAttribute(2, "class", string.Join(" ", new[] { "k-button k-grid-command", string.IsNullOrEmpty(Command) ? null : "k-grid-" + Command.ToLowerInvariant(), Class }.Where(s => s != null)));
+            b.AddAttribute(2, "class", Util.Cls("k-button k-grid-command", string.IsNullOrEmpty(Command) ? null : "k-grid-" + Command.ToLowerInvariant(), Class));
             b.AddAttribute(3, "title", Title);
             b.AddAttribute(4, "disabled", !Enabled);
             b.AddAttribute(5, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Click));

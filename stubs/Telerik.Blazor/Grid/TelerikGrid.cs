@@ -39,15 +39,12 @@ namespace Telerik.Blazor.Components
         [Parameter] public EventCallback<int> PageChanged { get; set; }
         [Parameter] public int PageSize { get; set; } = 10;
         [Parameter] public bool Resizable { get; set; }
-        // One caller names the row-click handler RowClick; it is raised like OnRowClick.
-        [Parameter] public EventCallback<GridRowClickEventArgs> RowClick { get; set; }
         [Parameter] public GridSelectionMode SelectionMode { get; set; }
         [Parameter] public string Size { get; set; }
         [Parameter] public bool Sortable { get; set; }
         [Parameter] public SortMode SortMode { get; set; }
         [Parameter] public GridColumnUnitType UnitType { get; set; }
         [Parameter] public string Width { get; set; }
-        [Parameter(CaptureUnmatchedValues = true)] public Dictionary<string, object> AdditionalAttributes { get; set; }
 
         readonly List<object> parts = new();
         List<GridColumn> autoColumns;
@@ -187,13 +184,13 @@ namespace Telerik.Blazor.Components
         {
             var list = new List<IFilterDescriptor>();
             foreach (var (c, text) in rowFilters)
-                if (!string.IsNullOrEmpty(text)) list.Add(new FilterDescriptor { Member = c.Field, Operator = FilterOperator.Contains, Value = text });
+                if (!string.IsNullOrEmpty(text)) list.Add(new FilterDescriptor { Member = c.Field, Value = text });
             if (!string.IsNullOrEmpty(search))
             {
-                var any = new CompositeFilterDescriptor { LogicalOperator = FilterCompositionLogicalOperator.Or };
+                var any = new CompositeFilterDescriptor();
                 foreach (var c in Columns().Where(Shown).OfType<GridColumn>())
                     if (GridData.PathProp(typeof(TItem), c.Field)?.PropertyType == typeof(string))
-                        any.FilterDescriptors.Add(new FilterDescriptor { Member = c.Field, Operator = FilterOperator.Contains, Value = search });
+                        any.FilterDescriptors.Add(new FilterDescriptor { Member = c.Field, Value = search });
                 if (any.FilterDescriptors.Count > 0) list.Add(any);
             }
             return list;
@@ -304,7 +301,6 @@ namespace Telerik.Blazor.Components
             }
             var args = new GridRowClickEventArgs { Item = item };
             await OnRowClick.InvokeAsync(args);
-            await RowClick.InvokeAsync(args);
         }
 
         async Task CellClicked(TItem item, GridColumn c)
@@ -351,20 +347,15 @@ namespace Telerik.Blazor.Components
 
         // ---- rendering ----
 
-        static string Css(string size) => string.IsNullOrEmpty(size) ? null : size.All(char.IsDigit) ? size + "px" : size;
-
-        static string Cls(params string[] parts) => string.Join(" ", parts.Where(p => !string.IsNullOrWhiteSpace(p)));
-
         static string Align(ColumnTextAlign? a) => a == null ? null : "text-align:" + a.ToString().ToLowerInvariant();
 
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {
             editorRendered = false;
             b.OpenElement(0, "div");
-            b.AddMultipleAttributes(1, AdditionalAttributes);
             var small = Size == ThemeConstants.Grid.Size.Small || Size?.EndsWith("Small") == true;
-            b.AddAttribute(2, "class", Cls("k-grid", small ? "k-grid-sm" : "k-grid-md", Class));
-            var style = (Width == null ? "" : $"width:{Css(Width)};") + (Height == null ? "" : $"height:{Css(Height)};overflow:auto;");
+            b.AddAttribute(2, "class", Util.Cls("k-grid", small ? "k-grid-sm" : "k-grid-md", Class));
+            var style = Util.Style(Width, Height) + (Height == null ? "" : "overflow:auto;");
             if (style != "") b.AddAttribute(3, "style", style);
             b.OpenComponent<CascadingValue<IGridHost>>(4);
             b.AddComponentParameter(5, "Value", this);
@@ -421,7 +412,7 @@ namespace Telerik.Blazor.Components
             {
                 var w = c is GridColumn g ? g.Width ?? (g.AdditionalAttributes?.GetValueOrDefault("width") as string) : ((GridCommandColumn)c).Width;
                 b.OpenElement(13, "col");
-                if (w != null && w != "*") b.AddAttribute(14, "style", "width:" + Css(w));
+                if (w != null && w != "*") b.AddAttribute(14, "style", "width:" + Util.Size(w));
                 b.CloseElement();
             }
             b.CloseElement();
@@ -479,7 +470,7 @@ namespace Telerik.Blazor.Components
                 if (col is GridColumn c)
                 {
                     var i = sorts.FindIndex(s => s.Member == c.Field);
-                    b.AddAttribute(4, "class", Cls("k-header", i >= 0 ? "k-sorted" : null));
+                    b.AddAttribute(4, "class", Util.Cls("k-header", i >= 0 ? "k-sorted" : null));
                     if (Sortable && c.Sortable && !string.IsNullOrEmpty(c.Field))
                     {
                         b.AddAttribute(5, "style", "cursor:pointer");
@@ -579,7 +570,7 @@ namespace Telerik.Blazor.Components
             var rowArgs = new GridRowRenderEventArgs { Item = shown };
             OnRowRender?.Invoke(rowArgs);
             b.OpenElement(0, "tr");
-            b.AddAttribute(1, "class", Cls("k-master-row", index % 2 == 1 ? "k-alt" : null, selected.Contains(item) ? "k-selected" : null,
+            b.AddAttribute(1, "class", Util.Cls("k-master-row", index % 2 == 1 ? "k-alt" : null, selected.Contains(item) ? "k-selected" : null,
                 inline ? "k-grid-edit-row" : null, rowArgs.Class));
             b.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RowClicked(item)));
             foreach (var col in columns)
@@ -602,7 +593,7 @@ namespace Telerik.Blazor.Components
                 var incell = EditMode == GridEditMode.Incell && CanEdit(c);
                 var edit = inline && CanEdit(c) || incell && inRow && c == editColumn;
                 b.OpenElement(9, "td");
-                b.AddAttribute(10, "class", Cls(cellArgs.Class, edit ? "k-grid-edit-cell" : null));
+                b.AddAttribute(10, "class", Util.Cls(cellArgs.Class, edit ? "k-grid-edit-cell" : null));
                 b.AddAttribute(11, "style", Align(c.TextAlign));
                 if (incell && !edit) b.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => CellClicked(item, c)));
                 if (edit && !inline)
@@ -700,7 +691,7 @@ namespace Telerik.Blazor.Components
             for (var n = first; n < first + count && n <= pages; n++)
             {
                 var p = n;
-                Button(b, 4, Cls("k-button k-pager-nav k-pager-number", p == page ? "k-selected" : null), p.ToString(), false, () => GoToPage(p, pages));
+                Button(b, 4, Util.Cls("k-button k-pager-nav k-pager-number", p == page ? "k-selected" : null), p.ToString(), false, () => GoToPage(p, pages));
             }
             Button(b, 5, "k-button k-pager-nav k-pager-next", "\u203A", page >= pages, () => GoToPage(page + 1, pages));
             Button(b, 6, "k-button k-pager-nav k-pager-last", "\u00BB", page >= pages, () => GoToPage(pages, pages));

@@ -13,12 +13,10 @@ namespace Telerik.Blazor.Components
         [Parameter] public RenderFragment FooterTemplate { get; set; }
         [Parameter] public string Height { get; set; }
         [Parameter] public RenderFragment<TItem> Template { get; set; }
-        [Parameter(CaptureUnmatchedValues = true)] public Dictionary<string, object> AdditionalAttributes { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {
             b.OpenElement(0, "div");
-            b.AddMultipleAttributes(1, AdditionalAttributes);
             b.AddAttribute(2, "class", ("k-listview " + Class).Trim());
             if (Height != null) b.AddAttribute(3, "style", $"height:{Height};overflow:auto");
             b.OpenElement(4, "div");

@@ -77,11 +77,11 @@ public class LibraryJobTests : LibraryTestContext
     {
         string claimBatch = null, paymentBatch = null;
         var claims = Host<ClaimBatchComboBox>(p => p.Add(c => c.ClaimBatchSelected, id => claimBatch = id));
-        TypeAndPick(claims, "Oct", "October 2026 Invoices");
+        Choose(() => claims.Find(".k-combobox"), "Oct", "October 2026 Invoices");
         Eventually(() => Assert.Equal("claimbatch-7002", claimBatch));
 
         var payments = Host<PaymentBatchComboBox>(p => p.Add(c => c.PaymentBatchSelected, id => paymentBatch = id));
-        TypeAndPick(payments, "Sept", "September 2026 Payments");
+        Choose(() => payments.Find(".k-combobox"), "Sept", "September 2026 Payments");
         Eventually(() => Assert.Equal("paymentbatch-9001", paymentBatch));
     }
 
@@ -334,11 +334,5 @@ public class LibraryJobTests : LibraryTestContext
                 (status.Type, status.CareSettingStatus, status.RecordChangeType, status.SubmissionStatus, status.EffectiveDate));
         });
         cut.WaitForAssertion(() => Assert.Equal("None - Nursing Home", Text(cut.Find("div[blazor\\:onclick]"))));
-    }
-
-    private static void TypeAndPick<T>(IRenderedComponent<T> cut, string typed, string item) where T : IComponent
-    {
-        Act(cut, () => cut.Find(".k-combobox input").Input(typed));
-        Act(cut, () => cut.FindAll(".k-combobox li.k-list-item").First(li => li.TextContent.Trim() == item).Click());
     }
 }

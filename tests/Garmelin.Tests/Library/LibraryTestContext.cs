@@ -1,10 +1,6 @@
-using System.Security.Claims;
 using System.Text.Json;
-using System.Text.RegularExpressions;
 using AngleSharp.Dom;
-using Blazored.SessionStorage;
 using Bunit;
-using Bunit.TestDoubles;
 using Garmelin.Services;
 using Garmelin.Tests.Portal;
 using Garmelin.Tests.Services;
@@ -21,28 +17,19 @@ namespace Garmelin.Tests.Library;
 // IApiService → ApiService (default HttpClient + "AnonymousClient"), IStateService → StateService, AuthenticationService,
 // NotificationService, ValidationService, session storage in memory, a staff AppUser signed in (preferred_username = email),
 // JS interop loose. Host renders the component inside TelerikRootComponent (DialogFactory cascades) after StateService.InitAsync.
-public abstract class LibraryTestContext : BunitContext
+public abstract class LibraryTestContext : ApiTestContext
 {
     public const string Helen = "helen.carter@garmelin.example";   // AppUser appuser-1, RN, case manager
     public const string James = "james.okafor@garmelin.example";   // AppUser appuser-2, social worker
 
-    protected PortalApi Api { get; }
-    protected JsonStore Store => Api.Store;
-    protected FakeSessionStorage Session { get; } = new();
-    protected BunitAuthorizationContext Auth { get; }
-    protected HttpClient Http { get; }
-    protected NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
-    protected IStateService State => Services.GetRequiredService<IStateService>();
     protected NotificationService Notifications => Services.GetRequiredService<NotificationService>();
     /// <summary>The host's ApiService, e.g. to load a dialog's model and to save it on ChangeConfirmed as the host does.</summary>
     protected IApiService ApiService => Services.GetRequiredService<IApiService>();
 
     private bool _initialized;
 
-    protected LibraryTestContext(string email = Helen, bool pace = false)
+    protected LibraryTestContext(string email = Helen, bool pace = false) : base(pace)
     {
-        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
-        Api = new PortalApi(pace);
         var options = new WebApplicationFactoryClientOptions { BaseAddress = new Uri("http://localhost/api/"), AllowAutoRedirect = false };
         Http = Api.CreateClient(options);
         Services.AddSingleton(Http);
@@ -52,9 +39,7 @@ public abstract class LibraryTestContext : BunitContext
         Services.AddScoped<IStateService, StateService>();
         Services.AddScoped<AuthenticationService>();
         Services.AddScoped<ValidationService>();
-        var session = new SessionStorageService(Session);
-        Services.AddSingleton<ISessionStorageService>(session);
-        Services.AddSingleton<ISyncSessionStorageService>(session);
+        AddSessionStorage();
         Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().Build());
         Services.AddTelerikBlazor();
         Auth = AddAuthorization();
@@ -66,12 +51,7 @@ public abstract class LibraryTestContext : BunitContext
     /// carries an access token naming the email (the stand-in reads the caller from it).</summary>
     protected void SignIn(string email)
     {
-        var user = Store.All("AppUser").FirstOrDefault(u => string.Equals(Js.Str(u["email"]), email, StringComparison.OrdinalIgnoreCase));
-        var name = user == null ? email : $"{Js.Str(user["firstName"])} {Js.Str(user["lastName"])}";
-        Auth.SetAuthorized(name);
-        Auth.SetClaims(new Claim("preferred_username", email), new Claim("name", name));
-        string Part(object o) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(JsonSerializer.Serialize(o))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-        Http.DefaultRequestHeaders.Authorization = new("Bearer", $"{Part(new { alg = "none" })}.{Part(new { email, preferred_username = email, name })}.test");
+        Http.DefaultRequestHeaders.Authorization = new("Bearer", Authorize("AppUser", email));
     }
 
     /// <summary>Renders the component as a host would: StateService.InitAsync() once (settings, permissions), then the component
@@ -100,40 +80,9 @@ public abstract class LibraryTestContext : BunitContext
     protected T Get<T>(string id) where T : class =>
         ApiService.GetAsync<T>(id).GetAwaiter().GetResult();
 
-    /// <summary>Waits until the action can run (its elements are there), then runs it on the renderer's dispatcher.</summary>
-    protected static void Act<T>(IRenderedComponent<T> cut, Action action) where T : IComponent =>
-        cut.WaitForAssertion(() => cut.InvokeAsync(action).GetAwaiter().GetResult());
-
-    /// <summary>Polls the assertion until it passes (10 s): for what the host's handlers store after the last render.</summary>
-    protected static void Eventually(Action assertion)
-    {
-        for (var until = DateTime.Now.AddSeconds(10); ; Thread.Sleep(20))
-            try { assertion(); return; }
-            catch (Exception) when (DateTime.Now < until) { }
-    }
-
-    protected static T Eventually<T>(Func<T> value)
-    {
-        for (var until = DateTime.Now.AddSeconds(10); ; Thread.Sleep(20))
-            try { return value(); }
-            catch (Exception) when (DateTime.Now < until) { }
-    }
-
-    /// <summary>The element's text with its white space runs made single spaces.</summary>
-    protected static string Text(IElement element) => Regex.Replace(element.TextContent, @"\s+", " ").Trim();
-
     /// <summary>The open window (k-window) whose title contains this text (the last one when several).</summary>
     protected static IElement Window<T>(IRenderedComponent<T> cut, string title) where T : IComponent =>
         cut.FindAll(".k-window").Last(w => w.QuerySelector(".k-window-title")?.TextContent.Contains(title) == true);
-
-    /// <summary>The button whose text (its icon aside) or title is this, in the whole markup or within an element (a window).</summary>
-    protected static IElement Button<T>(IRenderedComponent<T> cut, string textOrTitle) where T : IComponent => FirstButton(cut.FindAll("button"), textOrTitle);
-
-    protected static IElement Button(IElement scope, string textOrTitle) => FirstButton(scope.QuerySelectorAll("button"), textOrTitle);
-
-    private static IElement FirstButton(IEnumerable<IElement> buttons, string textOrTitle) =>
-        buttons.First(b => b.GetAttribute("title") == textOrTitle
-            || string.Concat(b.ChildNodes.Where(n => n is not IElement e || !e.ClassList.Contains("k-icon")).Select(n => n.TextContent)).Trim() == textOrTitle);
 
     /// <summary>The button showing this icon (SvgIcon name, e.g. "save", "trash", "pencil"), e.g. a WindowAction.</summary>
     protected static IElement IconButton(IParentNode scope, string icon) =>
@@ -165,14 +114,12 @@ public abstract class LibraryTestContext : BunitContext
         });
     }
 
-    /// <summary>The grid whose toolbar holds this text; its own data rows; the first row holding a text.</summary>
-    protected static IElement Grid<T>(IRenderedComponent<T> cut, string toolbarText) where T : IComponent =>
-        cut.FindAll(".k-grid-toolbar").First(t => t.TextContent.Contains(toolbarText)).Closest(".k-grid");
-
-    protected static List<IElement> Rows(IElement grid) =>
-        grid.QuerySelectorAll("tr.k-master-row").Where(r => r.Closest(".k-grid").Equals(grid)).ToList();
-
-    protected static IElement Row(IElement grid, string text) => Rows(grid).First(r => r.TextContent.Contains(text));
+    /// <summary>Types into the combo box and clicks the item with this text in its list.</summary>
+    protected static void Choose(Func<IElement> comboBox, string typed, string item)
+    {
+        Fire(() => comboBox().QuerySelector("input"), e => e.InputAsync(new() { Value = typed }));
+        Fire(() => comboBox().QuerySelectorAll("li.k-list-item").FirstOrDefault(li => li.TextContent.Trim() == item));
+    }
 
     /// <summary>Renders its content on the first render only (the hosted component re-renders itself).</summary>
     private sealed class Once : ComponentBase
@@ -185,11 +132,5 @@ public abstract class LibraryTestContext : BunitContext
             _rendered = true;
             builder.AddContent(0, Content);
         }
-    }
-
-    protected override void Dispose(bool disposing)
-    {
-        base.Dispose(disposing);
-        Api.Dispose();
     }
 }

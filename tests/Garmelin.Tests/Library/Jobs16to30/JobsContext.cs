@@ -1,7 +1,6 @@
 using AngleSharp.Dom;
 using Bunit;
 using Garmelin.Models;
-using Garmelin.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -11,8 +10,6 @@ namespace Garmelin.Tests.Library.Jobs16to30;
 // a host that saves the member (the library's dialogs edit in place and leave the save to their page).
 public abstract class JobsContext(string email = LibraryTestContext.Helen) : LibraryTestContext(email)
 {
-    protected IApiService ApiService => Services.GetRequiredService<IApiService>();
-
     /// <summary>Member as the API returns it and the host's save of it (PUT Member), for ChangeConfirmed.</summary>
     protected (Member member, Func<Task> save) Saving(string id)
     {
@@ -38,27 +35,6 @@ public abstract class JobsContext(string email = LibraryTestContext.Helen) : Lib
         }
     }
 
-    /// <summary>The value once it can be had (requests sent after the last render).</summary>
-    protected static T Eventually<T>(Func<T> value)
-    {
-        for (var until = DateTime.Now.AddSeconds(10); ; Thread.Sleep(20))
-            try { return value(); }
-            catch (Exception) when (DateTime.Now < until) { }
-    }
-
-    /// <summary>Acts on the element once it can be found (null or a throwing find: not yet); a render in between: found again.</summary>
-    protected static void Fire(Func<IElement> find, Func<IElement, Task> act = null)
-    {
-        for (var until = DateTime.Now.AddSeconds(10); ; Thread.Sleep(20))
-        {
-            IElement element = null;
-            try { element = find(); } catch (Exception) when (DateTime.Now < until) { }
-            if (element == null && DateTime.Now < until) continue;
-            try { (act ?? (e => e.ClickAsync(new())))(element).GetAwaiter().GetResult(); return; }
-            catch (Bunit.Rendering.UnknownEventHandlerIdException) when (DateTime.Now < until) { }
-        }
-    }
-
     /// <summary>Clicks without waiting for the handler: it waits on a dialog of the DialogFactory (confirm, alert).</summary>
     protected static void Start(Func<IElement> find) => Fire(find, e => { _ = e.ClickAsync(new()); return Task.CompletedTask; });
 
@@ -77,13 +53,6 @@ public abstract class JobsContext(string email = LibraryTestContext.Helen) : Lib
     {
         Fire(() => dropDown().QuerySelector("button.k-input-inner"));
         Fire(() => dropDown().QuerySelectorAll("li.k-list-item").FirstOrDefault(li => li.TextContent.Trim() == item));
-    }
-
-    /// <summary>Types into the combo box and clicks the item with this text in its list.</summary>
-    protected static void Choose(Func<IElement> comboBox, string typed, string item)
-    {
-        Fire(() => comboBox().QuerySelector("input"), e => e.InputAsync(new() { Value = typed }));
-        Fire(() => comboBox().QuerySelectorAll("li.k-list-item").FirstOrDefault(li => li.TextContent.Trim() == item));
     }
 
     /// <summary>The value part of the (last) stacked field with this label.</summary>

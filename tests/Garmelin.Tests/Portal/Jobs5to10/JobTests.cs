@@ -8,7 +8,6 @@ using Bunit;
 using Garmelin.Models;
 using GarmelinApi;
 using Microsoft.AspNetCore.Components;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
 using MiniExcelLibs;
 using Telerik.Blazor.Components;
@@ -19,8 +18,6 @@ namespace Garmelin.Tests.Portal.Jobs5to10;
 // What P5–P10 need beyond PortalTestContext: downloads handed to JS, grid rows, invoices posted as TelerikUpload posts them.
 public abstract class JobsContext : PortalTestContext
 {
-    protected HttpClient Http => Services.GetRequiredService<HttpClient>();
-
     /// <summary>The bytes handed to JS downloadFileFromStream under this file name.</summary>
     protected byte[] Downloaded(string fileName)
     {
@@ -29,22 +26,6 @@ public abstract class JobsContext : PortalTestContext
         using var copy = new MemoryStream();
         reference.Stream.CopyTo(copy);
         return copy.ToArray();
-    }
-
-    /// <summary>The value once it can be had: JS calls made after a page's last render (downloads, print) are awaited here.</summary>
-    protected static T Eventually<T>(Func<T> value)
-    {
-        for (var until = DateTime.Now.AddSeconds(10); ; Thread.Sleep(20))
-            try { return value(); }
-            catch (Exception) when (DateTime.Now < until) { }
-    }
-
-    /// <summary>Clicks (or acts on) the element found now; when a render (a grid's read) replaced it in between, finds it again.</summary>
-    protected static void Fire(Func<IElement> find, Func<IElement, Task> act = null)
-    {
-        for (var tries = 0; ; tries++, Thread.Sleep(20))
-            try { (act ?? (e => e.ClickAsync(new())))(find()).GetAwaiter().GetResult(); return; }
-            catch (Bunit.Rendering.UnknownEventHandlerIdException) when (tries < 100) { }
     }
 
     protected static IEnumerable<string> Cells(IElement row) => row.Children.Select(c => c.TextContent.Trim());
