@@ -379,7 +379,7 @@ public class ProviderDocumentGrid : MComponent
         var isPdf = (extension.IsNullOrEmpty() || extension == ".PDF");
 
         viewingDocument = document;
-        viewingDocType = docTypes.FirstOrDefault(t => t.Id == document.Type.Id);
+        viewingDocType = StateService.Settings.DocTypeList.Find(t => t.Id == document.Type.Id);
 
         if (CurrentProviderUser != null)
         {

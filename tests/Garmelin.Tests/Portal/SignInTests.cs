@@ -28,6 +28,15 @@ public class SignInTests : PortalTestContext
     }
 
     [Fact]
+    public void P1_the_menu_shows_only_the_areas_the_user_may_read()
+    {
+        SignIn(Marco);
+        var cut = RenderPage<Home>();
+
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "My Messages", "Help" }, cut.FindAll("nav a").Select(a => a.TextContent.Trim())));
+    }
+
+    [Fact]
     public void P1_an_email_that_is_no_portal_user_lands_on_the_not_authorized_page()
     {
         SignIn(Tom);

@@ -200,6 +200,24 @@ public class JobTests : JobsContext
         Assert.Empty(cut.FindComponents<TelerikPdfViewer>());
     }
 
+    [Fact]
+    public async Task P8_a_just_uploaded_state_license_is_viewed_with_its_type()
+    {
+        SignIn(Dana);
+        var pdf = Store.File("document-1201");
+        // As ProviderDocumentUpload posts it: the State License type its dropdown offers.
+        (await Http.PostAsync("Document", new MultipartFormDataContent
+        {
+            { new ByteArrayContent(pdf), "files", "License.pdf" }, { new StringContent("License.pdf"), "name" }, { new StringContent("billingprovider-100"), "ownerId" },
+            { new StringContent("doctype-4"), "typeId" }, { new StringContent("Approved"), "status" }
+        })).EnsureSuccessStatusCode();
+        var cut = RenderApp("/document");
+
+        Fire(() => cut.FindAll("tr.k-master-row").Single(r => r.TextContent.Contains("License.pdf")).QuerySelector("button[title='View Document']"));
+        cut.WaitForAssertion(() => Assert.Equal(pdf, cut.FindComponent<TelerikPdfViewer>().Instance.Data));
+        Assert.Equal("State License", cut.FindComponent<Garmelin.Components.DocumentViewDialog>().Instance.DocType.Name);
+    }
+
     [Theory]
     [InlineData("careplan", "careplan-801", "Evelyn wants to keep living safely in her own home.")]
     [InlineData("assessment", "assessment-701", "Home Assessment Assessment for Evelyn Harper")]
