@@ -143,6 +143,10 @@ namespace Garmelin.Components {
                 DialogVisible = false;
 
                 auth = new ServiceAuthorization { Member = new MemberInfo(Member) };
+                if (benefitPlans?.Count == 1) {
+                    AssignBenefitPlan(benefitPlans[0].Id);
+                }
+                previousSelectedCodeDisplay = null;
                 newFrequency = new AuthorizationFrequency {
                     Change = FrequencyChangeType.Change,
                     EffectiveDate = DateTime.Today,

@@ -71,6 +71,7 @@ namespace Garmelin.Components
             }
 
             benefitPlans = Member?.Enrollments?.Active(null).Select(e => e.BenefitPlan).ToList() ?? new List<BenefitPlanInfo>();
+            selectedBenefitPlanId = Authorization.BenefitPlan?.Id;
             if (benefitPlans?.Count == 1)
             {
                 Authorization.BenefitPlan = benefitPlans[0];

@@ -223,6 +223,14 @@ public class JobTests : JobsContext
         Assert.Equal((6.10m, 8m, ProviderAuthStatus.Requested, "A2", "Saturday mornings"),
             (frequency.CostPerUnit, frequency.InputUnitCount, frequency.ProviderStatus, frequency.StandardizedRemark.Code, frequency.Notes));
         Assert.Empty(cut.FindAll(".k-window"));
+
+        // A second one from the same dialog, the same service picked again: stored with the member's one plan.
+        Fire(() => Button(cut, "New Service Auth"));
+        Choose(() => Value(cut, "Service").QuerySelector(".k-combobox"), "Personal", "Personal Care (T1019)");
+        Fire(() => Button(Window(cut, "New Service Auth"), "Save"));
+        cut.WaitForAssertion(() => Assert.Equal(2, created));
+        var second = Store.All("ServiceAuthorization").Last().Deserialize<ServiceAuthorization>(Js.Web);
+        Assert.Equal(("benefitplan-1", "T1019"), (second.BenefitPlan?.Id, second.CodeRange.ProcedureCodeStart));
     }
 
     [Fact]
@@ -243,11 +251,16 @@ public class JobTests : JobsContext
         Fire(() => cut.Find(".k-svg-i-window-restore").Closest("button"));
         var dialog = () => Window(cut, "Authorization");
         cut.WaitForAssertion(() => Assert.Contains("#P-30101", dialog().QuerySelector(".k-window-title").TextContent));
+        // Walter has two plans: the authorization's own (PACE) is shown, with its categories to add from.
+        Assert.Equal("PACE", Value(cut, "Benefit Plan").QuerySelector(".k-input-value-text").TextContent);
+        Fire(() => Value(cut, "Benefit Categories").QuerySelector("input"), e => e.FocusAsync(new()));
+        Fire(() => Value(cut, "Benefit Categories").QuerySelectorAll("li.k-list-item").FirstOrDefault(li => li.TextContent.Trim() == "Transportation"));
         Type(() => Value(cut, "Notes").QuerySelector("textarea"), "Up to 25 hours a week");
         Fire(() => Button(dialog(), "Save"));
 
         cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".k-window")));
-        Assert.Equal("Up to 25 hours a week", Stored<Authorization>("authorization-301").Notes);
+        Assert.Equal(("Up to 25 hours a week", "Home Care,Transportation"),
+            (Stored<Authorization>("authorization-301").Notes, string.Join(",", Stored<Authorization>("authorization-301").BenefitCategoryNames)));
     }
 
     [Fact]
@@ -451,6 +464,8 @@ public class JobTests : JobsContext
         Assert.Equal(("members", "Members"), (cut.Find("a.nav-link").GetAttribute("href"), cut.Find("a.nav-link").TextContent));
         Assert.Equal(new[] { "Claims" }, cut.FindAll("li.menu-item").Select(li => li.TextContent));
         Assert.Empty(cut.FindAll(".k-window"));
+        // The trigger is drawn: the root's styles give its icon class a glyph.
+        Assert.Contains(".k-icon.k-i-question-circle::before { content: \"?\"; }", cut.Find("style").TextContent);
         Fire(() => cut.Find("span.k-i-question-circle"));
         Assert.Equal("Dates are the first of the month.", Window(cut, "Help").QuerySelector(".k-window-content").TextContent);
         Fire(() => Button(Window(cut, "Help"), "Close"));
