@@ -37,7 +37,7 @@ public partial class Api(JsonStore store, ILogger<Api> log)
             case "get provideruser/providerportaluserexists":
                 return Raw(JsonValue.Create(store.ByEmail("ProviderUser", q["email"]) is { } pu && !Js.Bool(pu["inActive"])));
             case "get provideruser/getsecurearealist": return Raw(SecureAreas(store.ByEmail("ProviderUser", q["email"])));
-            case "get appuser/getsecurearealist": return Raw(SecureAreas(null));
+            case "get appuser/getsecurearealist": return Raw(SecureAreas(store.ByEmail("AppUser", Caller(ctx))));
             case "get appuser/byids":
                 var ids = q["appUserIds"].SelectMany(v => v!.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)).ToList();
                 return Ok(Arr(store.All("AppUser").Where(u => ids.Any(i => Js.SameId(Js.Str(u["id"]), i)))));
@@ -60,6 +60,8 @@ public partial class Api(JsonStore store, ILogger<Api> log)
                 return Ok(Arr(store.All("Authorization").Where(OfBillingProvider).Select(CategoryAuthModel)
                     .Concat(store.All("ServiceAuthorization").Where(OfBillingProvider).Select(ServiceAuthModel))));
             case "get assessment/initial": return Ok(Arr(InitialAssessments(q)));
+            case "get assessment/bymember": return Ok(Arr(store.Filter(type, store.All(type), q)));
+            case "get document/unsigned": return Ok(Arr(UnsignedDocuments(q["memberId"])));
             case "get document": return List(type, DocumentSearch(q), q, "ownerId", "billingProviderId", "docTypeId");
             case "get document/documentforprovider": return Ok(store.Find(type, q["documentId"])?.DeepClone());
             case "get document/{id}/downloadstream" or "get document/{id}/downloadstreamforprovider" or "get document/{id}/download"
@@ -164,13 +166,11 @@ public partial class Api(JsonStore store, ILogger<Api> log)
     }
 
     /// <summary>The user's roles' SecureAreaAccess list as numbers; a role entry names an area and a level by name, number or "*" (all).
-    /// Without a user (an AppUser): every area at every level.</summary>
+    /// Without a user: none.</summary>
     JsonArray SecureAreas(JsonObject? user)
     {
-        var entries = user == null
-            ? [new JsonObject { ["secureArea"] = "*", ["accessLevel"] = "*" }]
-            : (user["userRoleIds"] as JsonArray ?? []).Select(r => store.Find("UserRole", Js.Str(r)))
-                .SelectMany(r => (r?["secureAreaAccessesList"] as JsonArray ?? []).OfType<JsonObject>()).ToList();
+        var entries = (user?["userRoleIds"] as JsonArray ?? []).Select(r => store.Find("UserRole", Js.Str(r)))
+            .SelectMany(r => (r?["secureAreaAccessesList"] as JsonArray ?? []).OfType<JsonObject>()).ToList();
         var pairs = entries.SelectMany(e => EnumValues("SecureArea", Js.Str(e["secureArea"]))
             .SelectMany(a => EnumValues("AccessLevel", Js.Str(e["accessLevel"])).Select(l => (a, l)))).Distinct();
         return new JsonArray(pairs.Select(p => (JsonNode)new JsonObject { ["secureArea"] = p.a, ["accessLevel"] = p.l }).ToArray());
@@ -343,6 +343,20 @@ public partial class Api(JsonStore store, ILogger<Api> log)
             .Where(d => docType == "" || IdIs(d, "type.id", docType))
             .Where(d => !(q["sharedWithProviderOnly"] == "True" || q["sharedWithProviderOnly"] == "true") || Js.Bool(d["sharedWithProviders"]))
             .Where(d => days <= 0 || Js.Date(d["expireDate"]) <= DateTime.Today.AddDays(days)).ToList();
+    }
+
+    /// <summary>The member's documents of a member-signable type that the member has not signed (UnsignedDocument: the document, its type, its file).</summary>
+    IEnumerable<JsonObject> UnsignedDocuments(string? memberId)
+    {
+        var docTypes = (Settings()["docTypeList"] as JsonArray ?? []).OfType<JsonObject>().ToList();
+        return store.All("Document").Where(d => Js.SameId(Js.Str(Js.Path(d, "member.id")), memberId) && d["memberSignature"] == null)
+            .Select(d => (d, docType: docTypes.FirstOrDefault(t => Js.SameId(Js.Str(t["id"]), Js.Str(Js.Path(d, "type.id"))))))
+            .Where(x => Js.Bool(x.docType?["memberSignable"]))
+            .Select(x => new JsonObject
+            {
+                ["id"] = Js.Str(x.d["id"]), ["document"] = x.d.DeepClone(), ["docType"] = x.docType!.DeepClone(),
+                ["attachment"] = store.File(Js.Str(x.d["id"])!) is { } file ? Convert.ToBase64String(file) : null
+            });
     }
 
     IResult Download(string type, string id)

@@ -137,13 +137,16 @@ public static class Js
     public static bool SameId(string? a, string? b) =>
         a != null && b != null && (a.Equals(b, StringComparison.OrdinalIgnoreCase) || ShortId(a).Equals(ShortId(b), StringComparison.OrdinalIgnoreCase));
 
-    /// <summary>The nodes a query parameter names: the property itself, A.B where the name is A+B (memberId: Member.Id), or the property inside a top-level object.</summary>
+    /// <summary>The nodes a query parameter names: the property itself, A.B where the name is A+B (memberId: Member.Id), the ids of a list
+    /// As where the name is A+Id (billingProviderId: BillingProviders[].Id), or the property inside a top-level object.</summary>
     public static IEnumerable<JsonNode> Resolve(JsonObject doc, string name)
     {
         foreach (var (k, v) in doc)
         {
             if (v == null) continue;
             if (k.Equals(name, StringComparison.OrdinalIgnoreCase)) yield return v;
+            else if (v is JsonArray list && name.EndsWith("Id", StringComparison.OrdinalIgnoreCase) && k.Equals(name[..^2] + "s", StringComparison.OrdinalIgnoreCase))
+                foreach (var id in list.Select(i => Prop(i, "id")).OfType<JsonNode>()) yield return id;
             else if (v is JsonObject child)
             {
                 if (name.Length > k.Length && name.StartsWith(k, StringComparison.OrdinalIgnoreCase) && Prop(child, name[k.Length..]) is { } sub) yield return sub;

@@ -39,6 +39,10 @@ public class LibraryJobTests : LibraryTestContext
         Assert.Equal("M1001", Text(Field(cut.Find(".card-body"), "Member ID")));
         Assert.Equal("HCBS Waiver", Text(Field(cut.Find(".card-body"), "Program")));
         Assert.StartsWith("Currently Active", Text(Field(cut.Find(".card-body"), "Status")));
+        // The member's RN and SW assessments of the enrollment fill their sections.
+        Assert.Equal(new DateTime(2024, 12, 2).ToShortDateString(), Text(Field(cut.Find(".card-body"), "Assessment Date")));
+        Assert.Equal("Present", Text(Field(cut.Find(".card-body"), "Hypertension")));
+        Assert.Equal("Laura Harper (daughter), weekends", Text(Field(cut.Find(".card-body"), "Primary caregiver")));
         var medications = Text(cut.Find(".k-grid"));
         Assert.Contains("Lisinopril", medications);
         Assert.DoesNotContain("Metformin", medications);
@@ -148,7 +152,7 @@ public class LibraryJobTests : LibraryTestContext
         var cut = Host<UserTaskSelect>(p => p.Add(c => c.SelectedUserTasks, new ObservableCollection<UserTaskInfo> { info }).Add(c => c.MemberUserTasks, new[] { info }).Add(c => c.Enabled, true));
 
         Assert.Contains("12/15/26 - Follow-up Call", cut.Markup);
-        Act(cut, () => IconButton(cut.Nodes.OfType<IElement>().First(), "hyperlink-open-sm").Click());
+        Act(cut, () => IconButton(cut.FindComponent<UserTaskSelect>().Nodes.OfType<IElement>().First(), "hyperlink-open-sm").Click());
         Act(cut, () => Button(Window(cut, "Task"), "Complete").Click());
         Act(cut, () => Button(Window(cut, "Complete Task"), "OK").Click());
 

@@ -31,13 +31,13 @@ public class MemberTests : PortalTestContext
 
         cut.WaitForAssertion(() => Assert.Equal(new[] { "A-50101", "A-50301" }, cut.FindAll(".NoPad .k-tabstrip-content tr.k-master-row").Select(r => r.Children[4].TextContent)));
         Tab(cut, "Assessments");
-        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".NoPad .k-tabstrip-content tr.k-master-row").Count));
+        cut.WaitForAssertion(() => Assert.Equal(4, cut.FindAll(".NoPad .k-tabstrip-content tr.k-master-row").Count));
         Tab(cut, "Care Plan");
         cut.WaitForAssertion(() => Assert.Contains("Evelyn wants to keep living safely in her own home.", cut.Find(".NoPad .k-tabstrip-content").TextContent));
         Tab(cut, "Contacts");
         cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll(".NoPad .k-tabstrip-content tr.k-master-row").Count));
         Tab(cut, "Docs");
-        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".NoPad .k-tabstrip-content tr.k-master-row").Count));
+        cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll(".NoPad .k-tabstrip-content tr.k-master-row").Count));
         Tab(cut, "Messages");
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".NoPad .k-tabstrip-content tr.k-master-row").Count));
     }

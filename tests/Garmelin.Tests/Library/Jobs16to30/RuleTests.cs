@@ -190,7 +190,7 @@ public class RuleTests : JobsContext
         var requests = RecordRequests();
         var cut = Host<CustomErrorBoundary>(p => p.AddChildContent<SignedOut>());
 
-        cut.WaitForAssertion(() => Assert.Equal("Redirecting...", cut.Markup.Trim()));
+        cut.WaitForAssertion(() => Assert.Equal("Redirecting...", cut.FindComponent<CustomErrorBoundary>().Markup.Trim()));
         Assert.Equal("logout", JSInterop.Invocations["redirect"].Single().Arguments[0]);
         Assert.DoesNotContain(requests, r => r.Contains("ClientLogEvent"));
     }
@@ -217,6 +217,16 @@ public class RuleTests : JobsContext
         Assert.Equal("42", plain.Find("pre").TextContent);
     }
 
+    [Fact]
+    public void L3_the_rendering_provider_picker_lists_only_the_billing_providers_providers()
+    {
+        var select = Host<ProviderSelect>(p => p.Add(s => s.BillingProvider, new BillingProviderInfo { Id = "billingprovider-100", Name = "Sunrise Home Care" }));
+
+        Fire(() => select.Find(".fake-link"));
+        select.WaitForAssertion(() => Assert.Equal(new[] { "Sunrise Home Care - Chicago", "Sunrise Home Care - Respite Team" },
+            RowsOf(select.Find(".k-grid")).Select(r => Cells(r)[1])));
+    }
+
     /// <summary>A page that finds the session over and sends the user to sign out.</summary>
     public class SignedOut : ComponentBase
     {
@@ -238,5 +248,19 @@ public class SignedOutRuleTests() : JobsContext(null)
 
         Assert.True(Eventually(() => State.SecurityIsLoaded() ? true : throw new Exception("not yet")));
         Assert.True(State.HasPermission(SecureArea.Member, AccessLevel.Read));
+    }
+
+    [Theory]
+    [InlineData(Helen, true)]
+    [InlineData(James, false)]
+    public void S1_permissions_are_the_signed_in_staff_users_roles(string email, bool administration)
+    {
+        SignIn(email);
+        Init();
+        var item = Render<MNavItem>(p => p.Add(n => n.Href, "admin").Add(n => n.Text, "Administration")
+            .Add(n => n.Area, SecureArea.Administration).Add(n => n.Access, AccessLevel.Read));
+
+        Assert.Equal(administration, item.FindAll("a").Any());
+        Assert.True(State.HasPermission(SecureArea.Member, AccessLevel.Write));
     }
 }
