@@ -348,9 +348,8 @@ public partial class Api(JsonStore store, ILogger<Api> log)
     /// <summary>The member's documents of a member-signable type that the member has not signed (UnsignedDocument: the document, its type, its file).</summary>
     IEnumerable<JsonObject> UnsignedDocuments(string? memberId)
     {
-        var docTypes = (Settings()["docTypeList"] as JsonArray ?? []).OfType<JsonObject>().ToList();
         return store.All("Document").Where(d => Js.SameId(Js.Str(Js.Path(d, "member.id")), memberId) && d["memberSignature"] == null)
-            .Select(d => (d, docType: docTypes.FirstOrDefault(t => Js.SameId(Js.Str(t["id"]), Js.Str(Js.Path(d, "type.id"))))))
+            .Select(d => (d, docType: DocType(Js.Str(Js.Path(d, "type.id")))))
             .Where(x => Js.Bool(x.docType?["memberSignable"]))
             .Select(x => new JsonObject
             {
@@ -358,6 +357,10 @@ public partial class Api(JsonStore store, ILogger<Api> log)
                 ["attachment"] = store.File(Js.Str(x.d["id"])!) is { } file ? Convert.ToBase64String(file) : null
             });
     }
+
+    /// <summary>The settings' doc type with this id.</summary>
+    JsonObject? DocType(string? id) => (store.All("SystemSettings").FirstOrDefault()?["docTypeList"] as JsonArray ?? [])
+        .OfType<JsonObject>().FirstOrDefault(t => Js.SameId(Js.Str(t["id"]), id));
 
     IResult Download(string type, string id)
     {
@@ -378,7 +381,7 @@ public partial class Api(JsonStore store, ILogger<Api> log)
         await file.CopyToAsync(buffer);
         string? Field(string k) => form[k].ToString() is { Length: > 0 } v && v != "null" ? v : null;
         JsonNode? DateField(string k) => DateTime.TryParse(Field(k), System.Globalization.CultureInfo.InvariantCulture, out var d) ? JsonValue.Create(d) : null;
-        var docType = (Settings()["docTypeList"] as JsonArray ?? []).FirstOrDefault(t => Js.SameId(Js.Str(t?["id"]), Field("typeId")));
+        var docType = DocType(Field("typeId"));
         var doc = new JsonObject
         {
             ["name"] = Field("name") ?? file.FileName, ["type"] = new JsonObject { ["id"] = Field("typeId"), ["name"] = Js.Str(docType?["name"]) },
