@@ -43,6 +43,24 @@ namespace Telerik.DataSource
 
 namespace Telerik.DataSource.Extensions
 {
-    // Two callers import this namespace but use nothing from it; it only has to exist.
-    public static class QueryableExtensions { }
+    using System.Collections;
+    using Telerik.Blazor.Components;
+
+    public class DataSourceResult
+    {
+        public IEnumerable Data { get; set; }
+        public int Total { get; set; }
+    }
+
+    // Applies a read request's filters, sorts and page to a list already in memory.
+    public static class QueryableExtensions
+    {
+        public static DataSourceResult ToDataSourceResult<T>(this IEnumerable<T> items, DataSourceRequest request)
+        {
+            var all = GridData.Sort(items.Where(i => request.Filters.All(f => GridData.Matches(i, f))),
+                request.Sorts.Select(s => (s.Member, s.SortDirection == ListSortDirection.Descending))).ToList();
+            var page = request.PageSize > 0 ? all.Skip((Math.Max(request.Page, 1) - 1) * request.PageSize).Take(request.PageSize).ToList() : all;
+            return new DataSourceResult { Data = page, Total = all.Count };
+        }
+    }
 }

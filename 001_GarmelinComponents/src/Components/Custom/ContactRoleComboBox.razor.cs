@@ -5,6 +5,7 @@ using Garmelin.Services;
 using Garmelin.Models.Parameters;
 using Telerik.Blazor.Components;
 using Garmelin.Models;
+using Telerik.DataSource.Extensions;
 
 namespace Garmelin.Components;
 
@@ -43,6 +44,6 @@ public class ContactRoleComboBox : ComponentBase
     async Task LoadContactRoles(ComboBoxReadEventArgs args)
     {
         var contactRoles = await ApiService.GetListAsync<ContactRole>();
-        args.Data = contactRoles;
+        args.Data = contactRoles.ToDataSourceResult(args.Request).Data;
     }
 }
