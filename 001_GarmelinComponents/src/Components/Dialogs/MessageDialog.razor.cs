@@ -529,8 +529,8 @@ public class MessageDialog : MComponent
     {
         if (documents != null)
         {
-            var item = documents.First(d => d.Id == (string)selectedValue);
-            Message.Document = new DocumentInfo
+            var item = documents.FirstOrDefault(d => d.Id == (string)selectedValue);
+            Message.Document = item == null ? null : new DocumentInfo
             {
                 Id = item.Id,
                 DocType = new DocTypeInfo { Id = item.Type, Name = item.TypeName },
@@ -541,7 +541,7 @@ public class MessageDialog : MComponent
 
     private void SelectReplyRecipient(object selectedValue)
     {
-        responseMessage.Recipient = responseRecipients.FirstOrDefault(r => r.Email == (string)selectedValue);
+        responseMessage.Recipient = responseRecipients?.FirstOrDefault(r => r.Email == (string)selectedValue);
     }
 
     private async Task SaveMessage()
