@@ -643,7 +643,7 @@ namespace Garmelin.Components
                 item.SubmittedDate = updatedItem.SubmittedDate;
                 item.Notes = updatedItem.Notes;
 
-                if (updatedItem.SubmittedDate.HasValue)
+                if (updatedItem.SubmittedDate.HasValue && item.Status == MedicareDataRecordStatus.RpcRequired)
                 {
                     item.Status = MedicareDataRecordStatus.RpcSubmitted;
                 }
