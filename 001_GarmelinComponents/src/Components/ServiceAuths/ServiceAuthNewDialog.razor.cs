@@ -87,11 +87,11 @@ namespace Garmelin.Components {
                 }
 
                 if (feeSchedules?.Any() ?? false) {
-                    var codePayments = defaultPaymentContract.AssignedFeeSchedules.Current().Select(f => new { FeeSchedulePriority = f.Priority, FeeSchedule = feeSchedules.FirstOrDefault(fs => fs.Id == f.FeeScheduleId) }).SelectMany(f => f.FeeSchedule.CodePayments, (f, c) => new { FeeSchedulePriority = f.FeeSchedulePriority, CodePayment = c }).ToList();
+                    var codePayments = defaultPaymentContract.AssignedFeeSchedules.Current().Select(f => new { FeeSchedulePriority = f.Priority, FeeSchedule = feeSchedules.FirstOrDefault(fs => fs.Id == f.FeeScheduleId) }).Where(f => f.FeeSchedule != null).SelectMany(f => f.FeeSchedule.CodePayments, (f, c) => new { FeeSchedulePriority = f.FeeSchedulePriority, CodePayment = c }).ToList();
                     var modifiers = !auth.CodeRange.ModifierGroupCode.IsNotNullOrEmpty() ? new List<string>() { auth.CodeRange.Modifier } : benefitPlan.ModifierGroups.Find(g => g.Code == auth.CodeRange.ModifierGroupCode)?.Modifiers ?? new List<string>();
 
                     newFrequency.CostPerUnit = (modifiers.Count() > 0)
-                        ? codePayments.Where(p => p.CodePayment.Contains(auth.CodeRange.ProcedureCodeStart, auth.CodeRange.Modifier)).DefaultIfEmpty().Max(p => p?.CodePayment?.Amount ?? 0)
+                        ? codePayments.Where(p => modifiers.Any(m => p.CodePayment.Contains(auth.CodeRange.ProcedureCodeStart, m))).DefaultIfEmpty().Max(p => p?.CodePayment?.Amount ?? 0)
                         : codePayments.Where(p => p.CodePayment.Contains(auth.CodeRange.ProcedureCodeStart, auth.CodeRange.Modifier)).OrderBy(p => p.FeeSchedulePriority).Select(p => p.CodePayment).FirstOrDefault()?.Amount ?? 0M;
                 }
 
@@ -150,7 +150,6 @@ namespace Garmelin.Components {
                 newFrequency = new AuthorizationFrequency {
                     Change = FrequencyChangeType.Change,
                     EffectiveDate = DateTime.Today,
-                    Status = FrequencyStatus.Pending
                 };
             }
         }
