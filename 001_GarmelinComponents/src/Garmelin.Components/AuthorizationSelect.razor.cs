@@ -194,8 +194,8 @@ namespace Garmelin.Components
                 {
                     Id = selectedAuthorizationId,
                     IdShort = selectedAuthorizationId.ToShortId(),
-                    BenefitPlan = selectedItem.BenefitPlan,
-                    AuthorizationNumber = selectedItem.AuthorizationNumber
+                    BenefitPlan = selectedItem?.BenefitPlan ?? Authorization?.BenefitPlan,
+                    AuthorizationNumber = selectedItem?.AuthorizationNumber ?? Authorization?.AuthorizationNumber
                 };
             }
 
