@@ -89,6 +89,7 @@ namespace Garmelin.Components
 
         public async Task CheckboxChanged(string selectedValue, object isChecked)
         {
+            SelectedValues ??= new ObservableCollection<string>();
             if ((bool)isChecked)
             {
                 // Add the item to the collection if it is not already there
