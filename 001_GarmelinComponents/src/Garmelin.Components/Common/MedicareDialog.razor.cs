@@ -59,7 +59,7 @@ public partial class MedicareDialog
         }
 
         validationMessages.Clear();
-        if (Member!.Medicare.MedicareId is not null && !Regex.Match(Member!.Medicare.MedicareId, @"^\d(?![SLOIBZ])[A-Z]\d|(?![SLOIBZ])[A-Z]\d(?![SLOIBZ])[A-Z]\d|(?![SLOIBZ])[A-Z]\d(?![SLOIBZ])[A-Z](?![SLOIBZ])[A-Z]\d\d$").Success)
+        if (Member!.Medicare.MedicareId is not null && !Regex.Match(Member!.Medicare.MedicareId, @"^\d(?![SLOIBZ])[A-Z](?:\d|(?![SLOIBZ])[A-Z])\d(?![SLOIBZ])[A-Z](?:\d|(?![SLOIBZ])[A-Z])\d(?![SLOIBZ])[A-Z](?![SLOIBZ])[A-Z]\d\d$").Success)
         {
             validationMessages.Add("Invalid MBI format.");
             return;
