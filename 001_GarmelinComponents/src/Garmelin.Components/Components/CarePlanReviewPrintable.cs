@@ -95,7 +95,7 @@ namespace Garmelin.Components {
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder __builder) {
-            if (loaded) {
+            if (loaded && this.carePlan != null && this.carePlanReview != null && this.currentSnapshot != null) {
                 __builder.OpenElement(0, "div");
                 __builder.AddAttribute(1, "class", "card");
 
