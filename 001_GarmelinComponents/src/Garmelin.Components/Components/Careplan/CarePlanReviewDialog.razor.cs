@@ -158,14 +158,14 @@ public class CarePlanReviewDialog : MComponent
         builder.AddComponentParameter(1, "Icon", SvgIcon.Signature);
         builder.AddComponentParameter(2, "Title", "Sign");
         builder.AddComponentParameter(3, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveCarePlanReview));
-        builder.AddComponentParameter(4, "Hidden", CarePlanReview?.SignedDate != null || !StateService.HasPermission(SecureArea.Careplan, AccessLevel.WriteAccess));
+        builder.AddComponentParameter(4, "Hidden", CarePlanReview?.Signer != null || !StateService.HasPermission(SecureArea.Careplan, AccessLevel.WriteAccess));
         builder.CloseComponent();
 
         builder.OpenComponent<WindowAction>(5);
         builder.AddComponentParameter(6, "Icon", SvgIcon.Signature);
         builder.AddComponentParameter(7, "Title", "Cosign");
         builder.AddComponentParameter(8, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveCarePlanReview));
-        builder.AddComponentParameter(9, "Hidden", CarePlanReview?.SignedDate == null || CarePlanReview?.CosignedDate != null || !StateService.HasPermission(SecureArea.Careplan, AccessLevel.WriteAccess) || CarePlanReview?.Signer?.Id == CurrentUser?.Id);
+        builder.AddComponentParameter(9, "Hidden", CarePlanReview?.Signer == null || CarePlanReview?.CosignedDate != null || !StateService.HasPermission(SecureArea.Careplan, AccessLevel.WriteAccess) || CarePlanReview?.Signer?.Id == CurrentUser?.Id);
         builder.CloseComponent();
 
         builder.OpenComponent<WindowAction>(10);
