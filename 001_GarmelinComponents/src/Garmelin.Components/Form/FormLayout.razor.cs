@@ -173,6 +173,12 @@ public class FormLayout : ComponentBase
 
     protected override void OnInitialized()
     {
+        if (Form is null)
+        {
+            base.OnInitialized();
+            return;
+        }
+
         BuildCascadingRules();
         foreach (Models.Question question in Form.Sections.SelectMany(s => s.Questions))
         {
