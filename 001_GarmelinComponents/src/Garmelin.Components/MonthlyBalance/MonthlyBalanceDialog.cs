@@ -499,6 +499,7 @@ namespace Garmelin.Components
             }
             var enrollments = await ApiService.GetListAsync<Member, Enrollment>(MonthlyBalance.Member.Id, null, "activeEnrollments");
             SelectedMemberBenefitPlans = enrollments.Select(e => e.BenefitPlan).DistinctBy(b => b.Id).ToList();
+            MonthlyBalance.BenefitPlan = new BenefitPlanInfo();
             if (SelectedMemberBenefitPlans.Count == 1)
             {
                 MonthlyBalance.BenefitPlan = SelectedMemberBenefitPlans[0];
