@@ -1,3 +1,4 @@
+using System;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Configuration;
 using Garmelin.Models;
@@ -12,7 +13,7 @@ namespace Garmelin.Components;
 /// The secure component will use the StateService to verify the state of the application such as
 /// if the current user has access to this area.
 /// </remarks>
-public class SecureComponentBase: ComponentBase
+public class SecureComponentBase: ComponentBase, IDisposable
 {
     /// <summary>
     /// The app state.
