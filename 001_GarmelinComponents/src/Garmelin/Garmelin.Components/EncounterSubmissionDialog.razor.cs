@@ -265,7 +265,7 @@ public partial class EncounterSubmissionDialog : MComponent
 	{
 		ClaimDiagnosis claimDiagnosis = new ClaimDiagnosis { DiagnosisCodeInfo = diagnosisCodeDescription };
 
-		switch (EncounterSubmission.Encounter.Diagnoses().Count())
+		switch (FirstEmptyDiagnosisSlot())
 		{
 			case 0:
 				EncounterSubmission.Encounter.Diagnosis1 = claimDiagnosis;
@@ -305,6 +305,19 @@ public partial class EncounterSubmissionDialog : MComponent
 				break;
 		}
 		newDiagnosisCode = null;
+	}
+
+	private int FirstEmptyDiagnosisSlot()
+	{
+		var encounter = EncounterSubmission.Encounter;
+		ClaimDiagnosis?[] slots =
+		{
+			encounter.Diagnosis1, encounter.Diagnosis2, encounter.Diagnosis3, encounter.Diagnosis4,
+			encounter.Diagnosis5, encounter.Diagnosis6, encounter.Diagnosis7, encounter.Diagnosis8,
+			encounter.Diagnosis9, encounter.Diagnosis10, encounter.Diagnosis11, encounter.Diagnosis12
+		};
+		int slot = Array.IndexOf(slots, null);
+		return slot < 0 ? slots.Length : slot;
 	}
 
 	private void UpdatePatientReasonDiagnosis(int index, DiagnosisCodeDescription diagnosisCodeDescription)
