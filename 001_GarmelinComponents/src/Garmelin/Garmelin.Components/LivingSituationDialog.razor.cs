@@ -314,6 +314,12 @@ public class LivingSituationDialog : ComponentBase
         });
 
         facilities = result.Data.ToList();
+        if (selectedLivingSituation != null
+            && (!(selectedLivingSituation.LivingSituationLocation?.IsFacility ?? false)
+                || !facilities.Any(f => f.Id == selectedLivingSituation.Facility?.Id)))
+        {
+            selectedLivingSituation.Facility = null;
+        }
         Validate();
     }
 }
