@@ -223,7 +223,7 @@ namespace Garmelin.Components
 
         private void RenderPlanEnrollment(RenderTreeBuilder builder)
         {
-            builder.AddContent(0, string.Join(", ", member?.Enrollments?.Active().Select(p => p.BenefitPlan.Name)));
+            builder.AddContent(0, string.Join(", ", member?.Enrollments?.Active().Select(p => p.BenefitPlan.Name) ?? Enumerable.Empty<string>()));
         }
 
         protected override async Task OnInitializedAsync()
