@@ -79,11 +79,11 @@ __builder.OpenElement(18, "tbody");
                                     if (itemrow.HasValues)
                                         if (itemrow.Value.Type == JTokenType.Object)
                                         {
-                                            var itemrowlist = ((JObject)itemrow.Value).Properties().Select(x => $"<div><b>{x.Name}:</b><span> {x.Value}</span></div>").ToList();
+                                            var itemrowlist = ((JObject)itemrow.Value).Properties().Select(x => $"<div><b>{System.Net.WebUtility.HtmlEncode(x.Name)}:</b><span> {System.Net.WebUtility.HtmlEncode(x.Value.ToString())}</span></div>").ToList();
 
 __builder.OpenElement(20, "td");
 __builder.OpenElement(21, "div");
-__builder.AddContent(22, string.Join("", itemrowlist));
+__builder.AddMarkupContent(22, string.Join("", itemrowlist));
 __builder.CloseElement();
 __builder.CloseElement();
 
@@ -142,12 +142,12 @@ __builder.OpenElement(34, "tr");
                             {
                                 if (itemrow.Value.Type == JTokenType.Object)
                                 {
-                                    var itemrowlist = ((JObject)itemrow.Value).Properties().Select(x => $"<div><b>{x.Name}</b> <span>: {x.Value}</span></div>").ToList();
+                                    var itemrowlist = ((JObject)itemrow.Value).Properties().Select(x => $"<div><b>{System.Net.WebUtility.HtmlEncode(x.Name)}</b> <span>: {System.Net.WebUtility.HtmlEncode(x.Value.ToString())}</span></div>").ToList();
                                     string datacolumn = string.Join("", itemrowlist);
 
 __builder.OpenElement(35, "td");
 __builder.OpenElement(36, "div");
-__builder.AddContent(37, datacolumn);
+__builder.AddMarkupContent(37, datacolumn);
 __builder.CloseElement();
 __builder.CloseElement();
 
@@ -230,12 +230,12 @@ __builder.AddMarkupContent(52, "<td>UNSUPPORTED</td>");
                         }
                         else if (itemrow.Value.Type == JTokenType.Object)
                         {
-                            var itemrowlist = ((JObject)itemrow.Value).Properties().Select(x => $"<div><b>{x.Name}</b> <span>: {x.Value}</span></div>").ToList();
+                            var itemrowlist = ((JObject)itemrow.Value).Properties().Select(x => $"<div><b>{System.Net.WebUtility.HtmlEncode(x.Name)}</b> <span>: {System.Net.WebUtility.HtmlEncode(x.Value.ToString())}</span></div>").ToList();
                             string datacolumn = string.Join("", itemrowlist);
 
 __builder.OpenElement(53, "td");
 __builder.OpenElement(54, "div");
-__builder.AddContent(55, datacolumn);
+__builder.AddMarkupContent(55, datacolumn);
 __builder.CloseElement();
 __builder.CloseElement();
 
