@@ -141,8 +141,8 @@ public class ClaimAmbulanceFields : ComponentBase
 
     private void ShowWindow()
     {
-        Claim.AmbulanceDropoffAddress = new SimpleAddress();
-        Claim.AmbulancePickupAddress = new SimpleAddress();
+        Claim.AmbulanceDropoffAddress ??= new SimpleAddress();
+        Claim.AmbulancePickupAddress ??= new SimpleAddress();
         windowVisible = true;
     }
 
