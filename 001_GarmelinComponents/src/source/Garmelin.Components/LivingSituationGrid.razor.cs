@@ -164,6 +164,6 @@ public class LivingSituationGrid : ComponentBase
     {
         LivingSituations.Remove((LivingSituation)args.Item);
 
-        await OnDelete.InvokeAsync();
+        await OnDelete.InvokeAsync(args);
     }
 }
