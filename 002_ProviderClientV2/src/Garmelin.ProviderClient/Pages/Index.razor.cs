@@ -215,7 +215,7 @@ public class Index : ProviderBaseComponent, IDisposable
     public override async Task Refresh()
     {
         await PopulateProperties();
-        messageGrid.Rebind();
+        messageGrid?.Rebind();
         StateHasChanged();
     }
 
