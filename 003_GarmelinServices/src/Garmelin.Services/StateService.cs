@@ -158,7 +158,7 @@ namespace Garmelin.Services
         public bool HasReadOnly(SecureArea area)
         {
             return (_currentSecureAreaAccessSet?.Count ?? 0) > 0
-            && !_currentSecureAreaAccessSet.Where(a => a.SecureArea == area).Any(a => a.AccessLevel != AccessLevel.None);
+            && !_currentSecureAreaAccessSet.Where(a => a.SecureArea == area).Any(a => a.AccessLevel > AccessLevel.Read);
         }
 
         public async Task LoadSettingsFromServer()
