@@ -128,6 +128,10 @@ namespace Garmelin.Services
             if (question.Type == QuestionType.Number && (question.Min.HasValue || question.Max.HasValue))
             {
                 var answer = question.Answer.IsNullOrEmpty() ? "0" : question.Answer;
+                if (!float.TryParse(answer, out _))
+                {
+                    return new QuestionValidationModel { Message = "Must be a number" };
+                }
                 if (question.Min.HasValue && float.Parse(answer) < question.Min)
                 {
                     return new QuestionValidationModel { Message = $"Must be at least {question.Min}" };
