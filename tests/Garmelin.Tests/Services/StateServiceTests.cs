@@ -73,7 +73,7 @@ public class StateServiceTests
         Assert.False(state.HasPermission(SecureArea.Messages, AccessLevel.Write));
         Assert.False(service.HasPermission(SecureArea.MemberList));
         Assert.True(state.HasReadOnly(SecureArea.MemberList));
-        Assert.False(state.HasReadOnly(SecureArea.Messages));
+        Assert.True(state.HasReadOnly(SecureArea.Messages));
     }
 
     [Fact]

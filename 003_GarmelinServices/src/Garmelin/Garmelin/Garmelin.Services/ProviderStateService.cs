@@ -201,7 +201,7 @@ namespace Garmelin.Services
             {
                 return !_secureAreaAccesses
                 .Where(a => a.SecureArea == area)
-                .Any(a => a.AccessLevel != AccessLevel.None);
+                .Any(a => a.AccessLevel > AccessLevel.Read);
             }
 
             return false;
