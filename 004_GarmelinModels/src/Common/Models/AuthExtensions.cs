@@ -222,17 +222,17 @@ public static class AuthExtensions
                     _ => 0M,
                 };
 
-                if (frequency.InputUnitDefinition == UnitDefinition.Hour && auth.CodeRange.UnitDefinition == UnitDefinition.Minute)
+                if (frequency.InputUnitDefinition == UnitDefinition.Hour && auth.CodeRange?.UnitDefinition == UnitDefinition.Minute)
                 {
                     cost *= 60;
                 }
 
-                if (frequency.InputUnitDefinition == UnitDefinition.Hour && auth.CodeRange.UnitDefinition == UnitDefinition.FifteenMinute)
+                if (frequency.InputUnitDefinition == UnitDefinition.Hour && auth.CodeRange?.UnitDefinition == UnitDefinition.FifteenMinute)
                 {
                     cost *= 4;
                 }
 
-                if (frequency.InputUnitDefinition == UnitDefinition.Minute && auth.CodeRange.UnitDefinition == UnitDefinition.FifteenMinute)
+                if (frequency.InputUnitDefinition == UnitDefinition.Minute && auth.CodeRange?.UnitDefinition == UnitDefinition.FifteenMinute)
                 {
                     cost /= 15;
                 }
@@ -245,17 +245,17 @@ public static class AuthExtensions
         if (lastFreq.InputUnitCountExtraHoursPerMonth > 0 && lastFreq.Change != FrequencyChangeType.OnHold && lastFreq.Change != FrequencyChangeType.Stopped)
         {
             var reportable = 0;
-            if (auth.CodeRange.UnitDefinition == UnitDefinition.Minute)
+            if (auth.CodeRange?.UnitDefinition == UnitDefinition.Minute)
             {
                 reportable = lastFreq.InputUnitCountExtraHoursPerMonth * 60;
             }
 
-            if (auth.CodeRange.UnitDefinition == UnitDefinition.FifteenMinute)
+            if (auth.CodeRange?.UnitDefinition == UnitDefinition.FifteenMinute)
             {
                 reportable = lastFreq.InputUnitCountExtraHoursPerMonth * 4;
             }
 
-            if (auth.CodeRange.UnitDefinition == UnitDefinition.Hour)
+            if (auth.CodeRange?.UnitDefinition == UnitDefinition.Hour)
                 reportable = lastFreq.InputUnitCountExtraHoursPerMonth;
 
             returnValue.Units += reportable;
