@@ -20,7 +20,7 @@ public static class MemberExtensions
         .OrderByDescending(d => d)
         .FirstOrDefault();
 
-        return member.Enrollments.FirstOrDefault(e => e.IntakeDate == intakeDate);
+        return member.Enrollments.FirstOrDefault(e => e.BenefitPlan.Name == benefitPlanName && e.IntakeDate == intakeDate);
     }
 
     public static string FormatFullName(this Member member)
@@ -129,7 +129,7 @@ public static class MemberExtensions
     {
         if (member == null) return null;
         if (!lastFourOnly) return member.Medicare?.MedicareId.FormatAsMbi();
-        if (string.IsNullOrEmpty(member.Medicare.MedicareId) || member.Medicare.MedicareId.Length != 11) return member.Medicare.MedicareId;
+        if (string.IsNullOrEmpty(member.Medicare?.MedicareId) || member.Medicare.MedicareId.Length != 11) return member.Medicare?.MedicareId;
 
         return $"****-***-{member.Medicare.MedicareId[7..]}";
     }
@@ -282,7 +282,7 @@ public static class MemberExtensions
             DateTime? activeDate = e.ActiveDate;
             DateTime? closedDate = e.ClosedDate;
 
-            if (activeDate <= endDate && (closedDate == null || closedDate >= startDate))
+            if ((endDate == null || activeDate <= endDate) && (closedDate == null || closedDate >= startDate))
                 yield return e;
         }
     }
@@ -464,6 +464,8 @@ public static class MemberExtensions
     {
         if (careStatuses == null) return null;
 
+        asOfDate ??= DateTime.Today;
+
         var result = careStatuses
             .Where(s => s.Type == CareStatusType.Close)
             .Where(s => s.RecordChangeType == SubmissionRecordChangeType.Add)
@@ -523,6 +525,7 @@ public static class MemberExtensions
 
     public static bool HasMedicare(this Member member, DateTime? asOf = null)
     {
+        asOf ??= DateTime.Today;
         if ((member.Medicare.PartAEffectiveDate != null && member.Medicare.PartAEffectiveDate <= asOf)
             || (member.Medicare.PartBEffectiveDate != null && member.Medicare.PartBEffectiveDate <= asOf))
             return true;
@@ -532,6 +535,7 @@ public static class MemberExtensions
 
     public static bool HasMedicaid(this Member member, DateTime? asOf = null)
     {
+        asOf ??= DateTime.Today;
         return member.MedicaidEnrolledDate != null &&
                 member.MedicaidEnrolledDate <= asOf;
     }
