@@ -184,6 +184,7 @@ namespace Garmelin.Models
                 MouStatus = MouStatus,
                 TransitionDiversionStatus = TransitionDiversionStatus,
                 SelfDetermination = SelfDetermination,
+                MfpStatus = MfpStatus,
                 OpenStatus = OpenStatus,
                 CloseStatus = CloseStatus,
                 CloseReason = CloseReason,
@@ -199,7 +200,8 @@ namespace Garmelin.Models
             endDate ??= DateTime.MaxValue;
 
             return EffectiveDate.IsBetween(startDate, endDate.Value)
-                || evEndDate.IsBetween(startDate, endDate.Value);
+                || evEndDate.IsBetween(startDate, endDate.Value)
+                || startDate.IsBetween(EffectiveDate, evEndDate);
         }
     }
 
