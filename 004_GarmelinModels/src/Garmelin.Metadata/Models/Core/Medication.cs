@@ -28,6 +28,7 @@ namespace Garmelin.Models
             Comments = medication.Comments;
             Purpose = medication.Purpose;
             Prescriber = medication.Prescriber;
+            PrescriberInfo = medication.PrescriberInfo;
             Pharmacy = medication.Pharmacy;
             PharmacyInfo = medication.PharmacyInfo;
             StartDate = medication.StartDate;
