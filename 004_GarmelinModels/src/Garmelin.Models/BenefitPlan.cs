@@ -88,7 +88,7 @@ namespace Garmelin.Models
 
             if (!string.IsNullOrEmpty(procedureCode))
             {
-                result = ignoreIncludedCodeRanges
+                result |= ignoreIncludedCodeRanges
                     ? CodeRanges.FindAll(r => r.IncludedWith.Count == 0).Exists(r => r.ContainsProcedureCode(procedureCode))
                     : CodeRanges.Exists(r => r.ContainsProcedureCode(procedureCode));
             }
