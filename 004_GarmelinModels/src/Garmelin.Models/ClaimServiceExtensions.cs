@@ -157,7 +157,8 @@ namespace Garmelin.Models
                 .Where(s => s.RevenueCode == claimService.RevenueCode)
                 .Where(s => s.Code.NullIfEmpty() == claimService.Code.NullIfEmpty())
                 .Where(s => claimService.FromDate.Date.IsBetween(s.FromDate.Date, s.ToDate.Date, true) 
-                            || claimService.ToDate.Date.IsBetween(s.FromDate.Date, s.ToDate.Date, true))
+                            || claimService.ToDate.Date.IsBetween(s.FromDate.Date, s.ToDate.Date, true)
+                            || s.FromDate.Date.IsBetween(claimService.FromDate.Date, claimService.ToDate.Date, true))
                 .Where(s => string.Join(",", s.Modifiers().OrderBy(m => m)) == string.Join(",", claimService.Modifiers().OrderBy(m => m)));
         }
 
