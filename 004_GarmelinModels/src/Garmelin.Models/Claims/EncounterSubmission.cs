@@ -148,7 +148,7 @@ namespace Garmelin.Models
                 return "1";
             }
 
-            if (Status == Edi837SubmissionStatus.Resubmitted)
+            if (Status == Edi837SubmissionStatus.ToResubmit)
             {
                 if (Encounter.Void)
                 {
