@@ -25,12 +25,12 @@ namespace Garmelin.Models
 
         public string ToCsvString()
         {
-            string csv = $"{ExternalMemberId},\"{MemberName}\",{AuthorizationNumber},{ProcedureCode},{Modifier1},{Modifier2},{Modifier3},{Modifier4},{Units},{DateOfService:MM/dd/yyyy},{BilledAmount},{StandardizedRemarkCode},{ProviderId},{ProviderName},{PlaceOfServiceCode}";
+            string csv = $"{ExternalMemberId},\"{MemberName}\",{AuthorizationNumber},{ProcedureCode},{Modifier1},{Modifier2},{Modifier3},{Modifier4},{Units},{DateOfService:MM/dd/yyyy},{BilledAmount},{StandardizedRemarkCode},{ProviderId},\"{ProviderName}\",{PlaceOfServiceCode}";
             if (Success)
                 csv += ",ok";
             else
                 csv += ",errored";
-            return csv + "," + ErrorMessage;
+            return csv + ",\"" + ErrorMessage + "\"";
         }
 
         public string GetCsvHeader()
