@@ -97,6 +97,7 @@ public class Form : BaseEntity
         {
             exportValues = Sections
                 .SelectMany(s => s.Questions).Where(q => q.ReportingKey != null && q.Type == QuestionType.SingleSelect)
+                .GroupBy(q => q.ReportingKey).Select(g => g.First())
                 .ToDictionary(q => q.ReportingKey, q => q.Choices.Find(c => c.Value == q.Answer)?.ExportValue);
         }
 
@@ -118,6 +119,7 @@ public class Form : BaseEntity
         {
             exportMultiValues = Sections
                 .SelectMany(s => s.Questions).Where(q => q.ReportingKey != null && q.Type == QuestionType.MultiSelect)
+                .GroupBy(q => q.ReportingKey).Select(g => g.First())
                 .ToDictionary(q => q.ReportingKey,
                     q => q.Answer?.Split('^').Select(a => q.Choices.Find(c => c.Value == a)?.ExportValue).ToArray());
         }
