@@ -150,7 +150,7 @@ public class EffectiveDateCollection<T> : ICollection<T>, INotifyCollectionChang
 
     public void Reset()
     {
-        items.SetEffectiveDateStatuses();
+        InitializeList(Items);
         CollectionChanged?.Invoke(this,
             new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
     }
@@ -223,7 +223,8 @@ public static class EffectiveDateExtensions
             }
         }
 
-        return enumerable.Where(u => u.EffectiveDate <= asOf && u.EffectiveDateStatus == EffectiveDateStatusType.Current);
+        return enumerable.GroupBy(grouping)
+            .SelectMany(g => g.Where(i => i.EffectiveDate <= asOf).OrderByDescending(i => i.EffectiveDate).Take(1));
     }
 
     public static IEnumerable<T> SetEffectiveDateStatuses<T>(this IEnumerable<T> items) where T : IHasEffectiveDate
