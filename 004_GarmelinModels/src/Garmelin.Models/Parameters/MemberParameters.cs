@@ -42,6 +42,7 @@ public class MemberParameters : IPagedQueryParameters, IOrderedQueryParameters
                $"&SearchString={HttpUtility.UrlEncode(SearchString)}" +
                $"&BenefitPlanId={BenefitPlanId}" +
                $"&EnrollmentStatus={EnrollmentStatus}" +
+               $"&EnrollmentCareStatus={EnrollmentCareStatus}" +
                $"&AssignedUserId={AssignedUserId}" +
                $"&CareStatusErroredOnly={CareStatusErroredOnly}" +
                $"&MemberId={MemberId}" +
