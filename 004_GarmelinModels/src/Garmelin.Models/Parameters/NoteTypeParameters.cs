@@ -11,7 +11,7 @@ public class NoteTypeParameters:IOrderedQueryParameters, IPagedQueryParameters
     public override string ToString()
     {
         return $"Take={Take}" +
-               $"&SearchString={SearchString}" +
+               $"&SearchString={System.Uri.EscapeDataString(SearchString ?? string.Empty)}" +
                $"&OrderBy={OrderBy}" +
                $"&CurrentPage={CurrentPage}";;
     }
