@@ -29,7 +29,7 @@ public class UserTaskParameters : IPagedQueryParameters, IOrderedQueryParameters
             $"&MemberId={MemberId}" +
             $"&StartDate={StartDate?.ToShortDateString()}" +
             $"&EndDate={EndDate?.ToShortDateString()}" +
-            $"&SearchString={SearchString}" +
+            $"&SearchString={Uri.EscapeDataString(SearchString ?? string.Empty)}" +
             $"&TaskTypeId={TaskTypeId}" +
             $"&Open={Open}" +
             $"&AssignedGroupName={AssignedGroupName}" +
