@@ -22,7 +22,7 @@ namespace Garmelin.Models.ViewModels
         public XlsColumn(string title, object value)
         {
             Title = title;
-            Value = value.ToString();
+            Value = value?.ToString();
         }
 
         public XlsColumn(string title, object value, int width)
