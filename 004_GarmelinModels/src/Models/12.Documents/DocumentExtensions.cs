@@ -15,7 +15,7 @@ namespace Garmelin.Models
         public static string GetContentType(this Document document)
         {
             var ext = System.IO.Path.GetExtension(document.Name);
-            switch (ext)
+            switch (ext?.ToLowerInvariant())
             {
                 case ".pdf":
                     return "application/pdf";
