@@ -16,7 +16,7 @@ namespace Garmelin.Models.ViewModels
         public override string ToString()
         {
             return
-                $"Take={Take}&CurrentPage={CurrentPage}&SearchString={SearchString}&Ids={Ids}&OrderBy={OrderBy}";
+                $"Take={Take}&CurrentPage={CurrentPage}&SearchString={SearchString}&ProcedureCodeYear={ProcedureCodeYear}&Ids={Ids}&OrderBy={OrderBy}";
         }
     }
 }
