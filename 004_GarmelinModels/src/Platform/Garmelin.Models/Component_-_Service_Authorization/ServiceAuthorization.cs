@@ -81,7 +81,7 @@ namespace Garmelin.Models
 			Id = serviceAuthorization.Id;
 			this.Member = serviceAuthorization.Member;
 			this.Provider = serviceAuthorization.Provider;
-			this.CodeDisplay = serviceAuthorization.CodeRange.Display;
+			this.CodeDisplay = serviceAuthorization.CodeRange?.Display;
 			this.FrequencyDisplay = serviceAuthorization.LatestFrequency.GetFrequencyDisplay();
 		}
 
