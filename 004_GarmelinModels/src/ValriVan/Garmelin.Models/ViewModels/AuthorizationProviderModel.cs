@@ -30,7 +30,7 @@ public class AuthorizationProviderModel
         AuthorizationShortId = serviceAuth.Id.ToShortId();
         MemberNameId = serviceAuth.Member.FormatFullNameLastFirstId();
         ProviderName = serviceAuth.Provider?.Name;
-        Type = $"{serviceAuth.CodeRange.Display} <br /> {serviceAuth.LatestApprovedFrequency().GetFrequencyDisplay()}";
+        Type = $"{serviceAuth.CodeRange?.Display} <br /> {serviceAuth.LatestApprovedFrequency().GetFrequencyDisplay()}";
         FromDate = serviceAuth.StartDate;
         ToDate = serviceAuth.StopDate;
         AuthorizationNumber = serviceAuth.AuthorizationNumber;
