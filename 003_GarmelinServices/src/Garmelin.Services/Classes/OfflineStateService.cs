@@ -171,7 +171,7 @@ public class OfflineStateService : IStateService
         {
             return !_currentSecureAreaAccessSet
                         .Where(a => a.SecureArea == area)
-                        .Any(a => a.AccessLevel != AccessLevel.None);
+                        .Any(a => a.AccessLevel > AccessLevel.Read);
         }
         return false;
     }
