@@ -20,7 +20,8 @@ namespace Garmelin.Models.ViewModels
         {
             return $"Take={Take}" +
                 $"&CurrentPage={CurrentPage}" +
-                $"&SearchString={SearchString}" +
+                $"&OrderBy={OrderBy}" +
+                $"&SearchString={System.Web.HttpUtility.UrlEncode(SearchString)}" +
                 $"&StartDate={StartDate?.ToShortDateString()}" +
                 $"&EndDate={EndDate?.ToShortDateString()}" +
                 $"&IncludeClosed={IncludeClosed}";
@@ -129,7 +130,7 @@ namespace Garmelin.Models.ViewModels
                 $"Take={Take}" +
                 $"&CurrentPage={CurrentPage}" +
                 $"&OrderBy={this.OrderBy}" +
-                $"&SearchString={this.SearchString}" +
+                $"&SearchString={System.Web.HttpUtility.UrlEncode(this.SearchString)}" +
                 $"&MemberId={this.MemberId}" +
                 $"&StartDate={this.StartDate?.ToShortDateString()}" +
                 $"&EndDate={this.EndDate?.ToShortDateString()}" +
