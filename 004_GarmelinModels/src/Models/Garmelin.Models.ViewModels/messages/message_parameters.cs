@@ -37,7 +37,7 @@ namespace Garmelin.Models.ViewModels
                 $"Take={Take}&Skip={Skip}&CurrentPage={CurrentPage}&" +
                 $"OrderBy={OrderBy}&RecipientEmail={RecipientEmail}&UnreadOnly={UnreadOnly}" +
                 $"&IncludeArchived={IncludeArchived}&MemberId={MemberId}&ServiceAuthorizationId={ServiceAuthorizationId}&" +
-                $"MessageUserEmail={MessageUserEmail}&SearchString={SearchString}&StartDate={StartDate}&EndDate={EndDate}");
+                $"MessageUserEmail={MessageUserEmail}&SearchString={System.Web.HttpUtility.UrlEncode(SearchString)}&StartDate={StartDate}&EndDate={EndDate}");
             
             if (BillingProviderIds != null)
             {
