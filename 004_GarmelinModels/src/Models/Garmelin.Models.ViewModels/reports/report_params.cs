@@ -28,7 +28,7 @@ namespace Garmelin.Models.ViewModels
 
         public override string ToString()
         {
-            return $"Take={Take}&CurrentPage={CurrentPage}&OrderBy={OrderBy}&MemberId={MemberId}" +
+            return $"Take={Take}&CurrentPage={CurrentPage}&OrderBy={OrderBy}&MemberId={MemberId}&BenefitPlanId={BenefitPlanId}" +
                 $"&ShowNonZeroBalancesOnly={ShowNonZeroBalancesOnly}&PaymentSourceId={PaymentSourceId}" +
                 $"&ServiceMonth={ServiceMonth}&ShowInactiveMembers={ShowInactiveMembers}";
         }
