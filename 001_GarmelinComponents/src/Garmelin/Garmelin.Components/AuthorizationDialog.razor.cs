@@ -42,6 +42,7 @@ namespace Garmelin.Components
             if (Authorization.Member != null)
             {
                 Member = await ApiService.GetAsync<Member>(Authorization.Member.Id);
+                Authorization.BenefitPlan = null;
                 LoadBenefitPlans();
             }
         }
