@@ -72,7 +72,7 @@ public partial class Invoice : ProviderBaseComponent
     {
         currentUser = StateService.CurrentUser;
         parameters.CurrentPage = 1;
-        providerInvoiceGrid.Rebind();
+        providerInvoiceGrid?.Rebind();
         eopGrid.Rebind();
 
     }
