@@ -29,7 +29,7 @@ namespace Garmelin.Models
                 csv += ",ok";
             else
                 csv += ",errored";
-            return csv + "," + ClaimNumber + "," + ErrorMessage;
+            return csv + "," + ClaimNumber + ",\"" + ErrorMessage + "\"";
         }
 
         public string GetCsvHeader()
