@@ -371,7 +371,7 @@ namespace Garmelin.Models
                 csv += ",ok"; 
             else
                 csv += ",errored";
-            return csv + "," + ErrorMessage;
+            return csv + ",\"" + ErrorMessage + "\"";
         }
 
         public string GetCsvHeader()
