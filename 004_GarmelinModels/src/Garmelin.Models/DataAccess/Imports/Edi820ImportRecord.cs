@@ -26,9 +26,9 @@ namespace Garmelin.Models
         {
             string csv = $"{MedicaidId},{FirstName},{MiddleName},{LastName},{StartDate:MM/dd/yyyy},{EndDate:MM/dd/yyyy},{PaymentAmount},{Tcn},{Age},{Program},{CountyCode},{Gender},{ProviderId}";
             if (Success)
-                return csv + "," + "imported" + "," + ErrorMessage + "," + Warnings;
+                return csv + "," + "imported" + ",\"" + ErrorMessage + "\",\"" + Warnings + "\"";
             else
-                return csv + "," + "errored" + "," + ErrorMessage + "," + Warnings;
+                return csv + "," + "errored" + ",\"" + ErrorMessage + "\",\"" + Warnings + "\"";
         }
 
         public string GetCsvHeader()
