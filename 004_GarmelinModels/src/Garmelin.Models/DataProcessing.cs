@@ -51,7 +51,7 @@ public class MemberImportRecord : IImportRecord
         $"{IntakeDate:MM/dd/yyyy},{ActiveDate:MM/dd/yyyy},{DisenrollmentDate:MM/dd/yyyy}," +
         $"{DeathDate:MM/dd/yyyy},{MedicareADate:MM/dd/yyyy},{MedicareBDate:MM/dd/yyyy}," +
         $"{MedicareDDate:MM/dd/yyyy}, " +
-        $"{PaymentGroup},{Center},{(Success ? "ok" : "errored")},{ErrorMessage}";
+        $"{PaymentGroup},{Center},{(Success ? "ok" : "errored")},\"{ErrorMessage}\"";
 
     public string GetCsvHeader() => "ExternalMemberId,FirstName,LastName,MiddleName,PreferredName," +
         "Ssn,OtherId,MedicaidId,MBI,DateOfBirth,Gender," +
@@ -85,7 +85,7 @@ public class CategoryAuthImportRecord : IImportRecord
         $"{AuthorizationNumber},{FromDate:MM/dd/yyyy},{ToDate:MM/dd/yyyy},{ExternalMemberId}," +
         $"{BillingProviderID},{BillingProviderNpi},{ProviderID},{ProviderNpi},{Status},{BenefitPlanID}," +
         $"{BenefitCategory},{ServiceType},{AllowMultipleClaims},{ExpectedServiceDate:MM/dd/yyyy},{Notes}," +
-        $"{(Success ? "ok" : "errored")},{ErrorMessage}";
+        $"{(Success ? "ok" : "errored")},\"{ErrorMessage}\"";
 
     public string GetCsvHeader() => "AuthorizationNumber,FromDate,ToDate,ExternalMemberId,BillingProviderID," +
         "BillingProviderNpi,ProviderID,ProviderNpi,Status,BenefitPlanID,BenefitCategory,ServiceType," +
