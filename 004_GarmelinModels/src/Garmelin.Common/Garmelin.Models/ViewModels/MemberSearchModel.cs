@@ -58,7 +58,7 @@ namespace Garmelin.Models.ViewModels
                     ExternalMemberId = member.ExternalMemberId,
                     SsnLastFour = member.FormatSsn(true),
                     MedicaidId = member.MedicaidId,
-                    MedicareId = member.Medicare.MedicareId.FormatAsMbi(),
+                    MedicareId = member.Medicare?.MedicareId.FormatAsMbi(),
                     BirthDate = member.BirthDate,
                     Plans = member.NotClosedPlansWithStatus(),
                     CareTeam = member.CurrentCareTeamDisplay(),
