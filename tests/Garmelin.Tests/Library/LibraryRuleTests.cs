@@ -43,6 +43,32 @@ public class LibraryRuleTests : LibraryTestContext
     }
 
     [Fact]
+    public void Editing_ambulance_addresses_starts_from_the_claims_own()
+    {
+        var claim = Get<Claim>("claim-3004");
+        var cut = Host<ClaimAmbulanceFields>(p => p.Add(c => c.Claim, claim));
+
+        Act(cut, () => IconButton(cut.Find("div"), "pencil").Click());
+
+        Assert.Contains("845 W Belmont Ave", Window(cut, "Edit Ambulance Addresses").QuerySelectorAll("input").Select(i => i.GetAttribute("value")));
+        Assert.Equal("845 W Belmont Ave", claim.AmbulancePickupAddress.Address1);
+    }
+
+    [Fact]
+    public void An_unsigned_care_plan_review_is_signed_before_it_can_be_cosigned()
+    {
+        var review = new CarePlanReview { Date = DateTime.Today };
+        var cut = Host<CarePlanReviewDialog>(p => p.AddCascadingValue(Get<AppUser>("appuser-1"))
+            .Add(c => c.CarePlan, Get<CarePlan>("careplan-801")).Add(c => c.CarePlanReview, review));
+
+        Assert.Empty(cut.FindAll(".k-window-action[title=Cosign]"));
+        Act(cut, () => cut.Find(".k-window-action[title=Sign]").Click());
+        Act(cut, () => Button(Window(cut, "Review Attestation"), "OK").Click());
+
+        Assert.Equal(("appuser-1", null), (review.Signer?.Id, review.Cosigner?.Id));
+    }
+
+    [Fact]
     public void L3_shows_the_claim_and_line_repricing_of_the_external_pricer()
     {
         var claim = Get<Claim>("claim-3005");

@@ -47,6 +47,10 @@ public class ClaimAndMemberTests
         var others = new[] { same, Line(fromDays: 5, modifiers: new[] { "U1", "TT" }), Line(modifiers: "U1"), Line(Pended, modifiers: new[] { "U1", "TT" }) };
 
         Assert.Equal(new[] { same }, line.Duplicates(others));
+
+        var longer = Line(fromDays: -1, modifiers: new[] { "U1", "TT" });
+        longer.ToDate = Day.AddDays(3);
+        Assert.Equal(new[] { same }, longer.Duplicates(new[] { same }));
     }
 
     [Fact]

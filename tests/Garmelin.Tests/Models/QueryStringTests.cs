@@ -48,6 +48,17 @@ public class QueryStringTests
 
         Assert.Equal(text, Parse(new ProviderParameters { SearchString = text })["SearchString"]);
         Assert.Equal(text, Parse(new DocumentParameters { SearchString = text })["SearchString"]);
+        Assert.Equal(text, Parse(new MessageParameters { SearchString = text })["SearchString"]);
+        Assert.Equal(text, Parse(new ClaimBatchParameters { SearchString = text })["SearchString"]);
+        Assert.Equal(text, Parse(new DiagnosisCodeParameters { SearchString = text })["SearchString"]);
+    }
+
+    [Fact]
+    public void Filters_and_order_the_parameters_hold_are_sent()
+    {
+        Assert.Equal("Active", Parse(new MemberParameters { EnrollmentCareStatus = "Active" })["EnrollmentCareStatus"]);
+        Assert.Equal("benefitplan-1", Parse(new MonthlyBalanceSearchParameters { BenefitPlanId = "benefitplan-1" })["BenefitPlanId"]);
+        Assert.Equal("Name,asc", Parse(new ClaimBatchParameters { OrderBy = "Name,asc" })["OrderBy"]);
     }
 
     [Fact]

@@ -231,6 +231,7 @@ public class JobTests : JobsContext
         cut.WaitForAssertion(() => Assert.Equal(2, created));
         var second = Store.All("ServiceAuthorization").Last().Deserialize<ServiceAuthorization>(Js.Web);
         Assert.Equal(("benefitplan-1", "T1019"), (second.BenefitPlan?.Id, second.CodeRange.ProcedureCodeStart));
+        Assert.Equal((FrequencyStatus.Approved, FrequencyStatus.Approved), (frequency.Status, second.Frequency.Single().Status));
     }
 
     [Fact]

@@ -164,6 +164,7 @@ public class RuleTests : JobsContext
         var (voided, excluded) = (Eventually(() => Stored<EncounterSubmission>(accepted.Id) is { Status: Edi837SubmissionStatus.ToResubmit } v ? v : throw new Exception()),
             Eventually(() => Stored<EncounterSubmission>(pending.Id) is { Status: Edi837SubmissionStatus.Excluded } v ? v : throw new Exception()));
         Assert.Equal((true, false), (voided.Encounter.Void, excluded.Encounter.Void));
+        Assert.Equal("8", voided.MapFrequencyCode());
     }
 
     [Fact]
