@@ -24,8 +24,8 @@ public partial class Api(JsonStore store, ILogger<Api> log)
         else if (seg.Count > 2) (id, action) = (seg[1], seg[2]);
         var key = $"{method} {type}{(id != null ? "/{id}" : "")}{(action != null ? "/" + action : "")}".ToLowerInvariant();
 
-        if (await Library2(ctx, key, q) is { } library2) return library2;
-        if (await Library1(ctx, key, id, q) is { } library1) return library1;
+        if (await BalancesAndEncounters(ctx, key, q) is { } balancesAndEncounters) return balancesAndEncounters;
+        if (await MemberCare(ctx, key, id, q) is { } memberCare) return memberCare;
         switch (key)
         {
             case "get system/connect": return Results.Text("OKAY");
@@ -68,7 +68,7 @@ public partial class Api(JsonStore store, ILogger<Api> log)
                 or "get systemdocument/{id}/download":
                 return Download(type, id!);
             case "post document" when ctx.Request.HasFormContentType: return await Upload(ctx);
-            // Issue 7 (claims, payments, invoices, EOPs): Billing.cs.
+            // Claims, payments, invoices, EOPs: Billing.cs.
             case "get claim": return List(type, store.All(type).Where(c => BatchIs(c, "adjudicationBatch", q["claimBatchId"]) && BatchIs(c, "paymentBatch", q["paymentBatchId"])), q, "claimBatchId", "paymentBatchId");
             case "get providerinvoice":
                 return List(type, store.All(type).Where(i => q["rejectedOnly"] != "True" && q["rejectedOnly"] != "true" || Js.Str(i["status"]) == ((int)ProviderInvoiceStatus.Rejected).ToString()), q);

@@ -1,4 +1,4 @@
-// Stands in for the Garmelin API server: named handlers of library jobs L16–L30 the generic store cannot answer
+// Stands in for the Garmelin API server: named handlers of the billing and encounter components that the generic store cannot answer
 // (monthly balances, their summaries and totals; providers contracted for a service; standardized remarks; voiding an 837 encounter).
 using System.Globalization;
 using System.Text.Json.Nodes;
@@ -10,7 +10,7 @@ public partial class Api
     static readonly string[] BalanceSources = ["MedicareA", "MedicareB", "MedicareD", "Medicaid", "PrivatePay"];
 
     /// <summary>The answer when the key is one of these actions, else null.</summary>
-    async Task<IResult?> Library2(HttpContext ctx, string key, IQueryCollection q)
+    async Task<IResult?> BalancesAndEncounters(HttpContext ctx, string key, IQueryCollection q)
     {
         switch (key)
         {

@@ -1,4 +1,4 @@
-// Stands in for the Garmelin API server: named handlers of library jobs L1–L15 the generic store cannot answer
+// Stands in for the Garmelin API server: named handlers of the member care components that the generic store cannot answer
 // (assessment search models by member, current tasks, note creator/amend, member lists and checks, CMS RPC rule, ER backup plan PDF).
 using System.Globalization;
 using System.Text.Json.Nodes;
@@ -10,7 +10,7 @@ namespace GarmelinApi;
 public partial class Api
 {
     /// <summary>The answer when the key is one of these actions, else null.</summary>
-    async Task<IResult?> Library1(HttpContext ctx, string key, string? id, IQueryCollection q)
+    async Task<IResult?> MemberCare(HttpContext ctx, string key, string? id, IQueryCollection q)
     {
         switch (key)
         {
