@@ -63,9 +63,10 @@ public class LibraryRuleTests : LibraryTestContext
 
         Assert.Empty(cut.FindAll(".k-window-action[title=Cosign]"));
         Act(cut, () => cut.Find(".k-window-action[title=Sign]").Click());
+        cut.WaitForAssertion(() => Assert.Contains("I hereby attest", Window(cut, "Review Attestation").TextContent));
         Act(cut, () => Button(Window(cut, "Review Attestation"), "OK").Click());
 
-        Assert.Equal(("appuser-1", null), (review.Signer?.Id, review.Cosigner?.Id));
+        cut.WaitForAssertion(() => Assert.Equal(("appuser-1", null), (review.Signer?.Id, review.Cosigner?.Id)));
     }
 
     [Fact]
