@@ -13,7 +13,7 @@ using Telerik.Blazor.Components;
 
 namespace Garmelin.Tests.Library;
 
-// The library host of DESIGN.md over a fresh stand-in API per test (PortalApi, admin side under http://localhost/api/):
+// The README's library host over a fresh stand-in API per test (PortalApi, admin side under http://localhost/api/):
 // IApiService → ApiService (default HttpClient + "AnonymousClient"), IStateService → StateService, AuthenticationService,
 // NotificationService, ValidationService, session storage in memory, a staff AppUser signed in (preferred_username = email),
 // JS interop loose. Host renders the component inside TelerikRootComponent (DialogFactory cascades) after StateService.InitAsync.
