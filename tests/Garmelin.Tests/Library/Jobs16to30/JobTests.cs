@@ -389,6 +389,10 @@ public class JobTests : JobsContext
 
         Fire(() => combo.Find(".k-combobox button"));
         Assert.Equal(Store.All("ContactRole").Select(r => Js.Str(r["name"])), combo.FindAll("li.k-list-item").Select(li => li.TextContent.Trim()));
+        Fire(() => combo.Find(".k-combobox input"), e => e.InputAsync(new() { Value = "Emergency" }));
+        combo.WaitForAssertion(() => Assert.Equal(new[] { "Emergency Contact 1", "Emergency Contact 2" }, combo.FindAll("li.k-list-item").Select(li => li.TextContent.Trim())));
+        Fire(() => combo.Find(".k-combobox input"), e => e.InputAsync(new() { Value = "" }));
+        combo.WaitForAssertion(() => Assert.Equal(4, combo.FindAll("li.k-list-item").Count));
         Fire(() => combo.FindAll("li.k-list-item").Single(li => li.TextContent.Trim() == "Primary Care Provider"));
         combo.WaitForAssertion(() => Assert.Equal("Primary Care Provider", role));
         Assert.Equal("Primary Care Provider", combo.Find(".k-combobox input").GetAttribute("value"));
