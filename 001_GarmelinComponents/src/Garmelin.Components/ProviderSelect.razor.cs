@@ -30,14 +30,14 @@ namespace Garmelin.Components
 
         private async void OnRowClickHandler(GridRowClickEventArgs args)
         {
-            var foo = args.Item as ProviderSearchModel;
+            var clickedProvider = args.Item as ProviderSearchModel;
 
             this.Provider = new ProviderInfo
             {
-                Id = foo.Id,
-                Name = foo.Name,
-                State = foo.State,
-                MedicareLocality = foo.MedicareLocality
+                Id = clickedProvider.Id,
+                Name = clickedProvider.Name,
+                State = clickedProvider.State,
+                MedicareLocality = clickedProvider.MedicareLocality
             };
 
 			this.windowVisible = false;

@@ -37,26 +37,25 @@ public class OfflineApiService : IApiService
         try
         {
             completedStep?.Invoke(5);
-            var d = await apiService.DownloadMember(id);
-            var member = d;
-            if (d.MedicationList == null)
+            var download = await apiService.DownloadMember(id);
+            if (download.MedicationList == null)
             {
-                d.MedicationList = new MedicationList { Member = new MemberInfo(member.Member) };
+                download.MedicationList = new MedicationList { Member = new MemberInfo(download.Member) };
             }
-            member.MedicationList.PullDate = DateTime.UtcNow;
+            download.MedicationList.PullDate = DateTime.UtcNow;
             completedStep?.Invoke(15);
-            if (member != null)
+            if (download != null)
             {
-                await clientDbService.AddUpdate<Member>(member.Member, false, true);
+                await clientDbService.AddUpdate<Member>(download.Member, false, true);
                 completedStep?.Invoke(20);
-                foreach (var a in member.Assessments)
+                foreach (var a in download.Assessments)
                 {
                     await clientDbService.AddUpdateAssessmentWithIndex(a, true, true);
                 }
                 completedStep?.Invoke(40);
-                await clientDbService.AddUpdate<MedicationList>(member.MedicationList, false, true);
+                await clientDbService.AddUpdate<MedicationList>(download.MedicationList, false, true);
 
-                foreach (var a in member.UnsignedDocuments)
+                foreach (var a in download.UnsignedDocuments)
                 {
                     await clientDbService.AddUpdateUnsignedDocumentWithIndex(a, true, true);
                 }

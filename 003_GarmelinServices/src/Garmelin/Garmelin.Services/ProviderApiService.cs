@@ -360,11 +360,11 @@ namespace Garmelin.Services
         public async Task<bool> PostAsync<T>(string action, Dictionary<string, string> parameters) where T : BaseEntity
         {
             var entityType = typeof(T).Name;
-            var request = new StringBuilder($"{entityType}")
+            var actionRequest = new StringBuilder($"{entityType}")
                 .Append($"/{action}")
                 .AppendIf(parameters != null, $"?{parameters.ToQueryString()}").ToString();
-            var request2 = new HttpRequestMessage(HttpMethod.Post, request);
-            return (await SendRequest(request2, $"{entityType.PascalCase()} saved.", $"Error saving {entityType}."))?.Success ?? false;
+            var request = new HttpRequestMessage(HttpMethod.Post, actionRequest);
+            return (await SendRequest(request, $"{entityType.PascalCase()} saved.", $"Error saving {entityType}."))?.Success ?? false;
         }
 
         public async Task<byte[]> GetBytesAsync<T>(string id, string action)

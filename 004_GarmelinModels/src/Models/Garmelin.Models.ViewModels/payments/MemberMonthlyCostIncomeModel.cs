@@ -26,9 +26,9 @@ namespace Garmelin.Models.ViewModels
             get
             {
                 var riskPercent = 0.045m;
-                var seventyPercent = (PaymentTotalForMonth ?? 0) * 2.5m;
-                seventyPercent -= (seventyPercent * riskPercent);
-                return ClaimTotalForMonth > seventyPercent ? ClaimTotalForMonth - seventyPercent : 0;
+                var riskPoolThreshold = (PaymentTotalForMonth ?? 0) * 2.5m;
+                riskPoolThreshold -= (riskPoolThreshold * riskPercent);
+                return ClaimTotalForMonth > riskPoolThreshold ? ClaimTotalForMonth - riskPoolThreshold : 0;
             }
         }
     }
