@@ -54,11 +54,11 @@ __builder.OpenElement(14, "tr");
 
                             var arrayItem = item.First;
                             if (arrayItem is not null)
-                                foreach (JProperty itemrow in arrayItem)
+                                foreach (JProperty column in arrayItem)
                                 {
 
 __builder.OpenElement(15, "th");
-__builder.AddContent(16, itemrow.Name);
+__builder.AddContent(16, column.Name);
 __builder.CloseElement();
 
                                 }
@@ -70,20 +70,20 @@ __builder.AddMarkupContent(17, "\n                                        ");
 
 __builder.OpenElement(18, "tbody");
 
-                            foreach (var itemx in item as JArray)
+                            foreach (var row in item as JArray)
                             {
                                 __builder.OpenElement(19, "tr");
 
-                                foreach (JProperty itemrow in itemx)
+                                foreach (JProperty cell in row)
                                 {
-                                    if (itemrow.HasValues)
-                                        if (itemrow.Value.Type == JTokenType.Object)
+                                    if (cell.HasValues)
+                                        if (cell.Value.Type == JTokenType.Object)
                                         {
-                                            var itemrowlist = ((JObject)itemrow.Value).Properties().Select(x => $"<div><b>{System.Net.WebUtility.HtmlEncode(x.Name)}:</b><span> {System.Net.WebUtility.HtmlEncode(x.Value.ToString())}</span></div>").ToList();
+                                            var cellLines = ((JObject)cell.Value).Properties().Select(x => $"<div><b>{System.Net.WebUtility.HtmlEncode(x.Name)}:</b><span> {System.Net.WebUtility.HtmlEncode(x.Value.ToString())}</span></div>").ToList();
 
 __builder.OpenElement(20, "td");
 __builder.OpenElement(21, "div");
-__builder.AddMarkupContent(22, string.Join("", itemrowlist));
+__builder.AddMarkupContent(22, string.Join("", cellLines));
 __builder.CloseElement();
 __builder.CloseElement();
 
@@ -92,7 +92,7 @@ __builder.CloseElement();
                                         {
 
 __builder.OpenElement(23, "td");
-__builder.AddContent(24, itemrow.Value);
+__builder.AddContent(24, cell.Value);
 __builder.CloseElement();
 
                                         }
@@ -113,7 +113,7 @@ __builder.CloseElement();
 
                             #region table 2
 
-                            JObject jsonObjectx = item as JObject;
+                            JObject itemObject = item as JObject;
 __builder.OpenElement(25, "table");
 __builder.AddAttribute(26, "class", "table");
 __builder.AddAttribute(27, "style", "background-color: white;");
@@ -121,11 +121,11 @@ __builder.AddAttribute(27, "style", "background-color: white;");
 __builder.OpenElement(28, "thead");
 __builder.OpenElement(29, "tr");
 
-                            foreach (var itemrow in jsonObjectx.Properties().Select(x => x.Name).ToList())
+                            foreach (var columnName in itemObject.Properties().Select(x => x.Name).ToList())
                             {
 
 __builder.OpenElement(30, "th");
-__builder.AddContent(31, itemrow);
+__builder.AddContent(31, columnName);
 __builder.CloseElement();
 
                             }
@@ -138,12 +138,12 @@ __builder.AddMarkupContent(32, "\n                                        ");
 __builder.OpenElement(33, "tbody");
 __builder.OpenElement(34, "tr");
 
-                            foreach (var itemrow in jsonObjectx.Properties())
+                            foreach (var cell in itemObject.Properties())
                             {
-                                if (itemrow.Value.Type == JTokenType.Object)
+                                if (cell.Value.Type == JTokenType.Object)
                                 {
-                                    var itemrowlist = ((JObject)itemrow.Value).Properties().Select(x => $"<div><b>{System.Net.WebUtility.HtmlEncode(x.Name)}</b> <span>: {System.Net.WebUtility.HtmlEncode(x.Value.ToString())}</span></div>").ToList();
-                                    string datacolumn = string.Join("", itemrowlist);
+                                    var cellLines = ((JObject)cell.Value).Properties().Select(x => $"<div><b>{System.Net.WebUtility.HtmlEncode(x.Name)}</b> <span>: {System.Net.WebUtility.HtmlEncode(x.Value.ToString())}</span></div>").ToList();
+                                    string datacolumn = string.Join("", cellLines);
 
 __builder.OpenElement(35, "td");
 __builder.OpenElement(36, "div");
@@ -156,7 +156,7 @@ __builder.CloseElement();
                                 {
 
 __builder.OpenElement(38, "td");
-__builder.AddContent(39, itemrow.Value);
+__builder.AddContent(39, cell.Value);
 __builder.CloseElement();
 
                                 }
@@ -196,13 +196,13 @@ __builder.AddAttribute(43, "style", "background-color: white;");
 
 __builder.OpenElement(44, "thead");
 __builder.OpenElement(45, "tr");
-                var itm = jsonObjects.FirstOrDefault();
-                if (itm is not null)
-                    foreach (var itemrow in itm.Properties().Select(x => x.Name).ToList())
+                var firstObject = jsonObjects.FirstOrDefault();
+                if (firstObject is not null)
+                    foreach (var columnName in firstObject.Properties().Select(x => x.Name).ToList())
                     {
 
 __builder.OpenElement(46, "th");
-__builder.AddContent(47, itemrow);
+__builder.AddContent(47, columnName);
 __builder.CloseElement();
 
                     }
@@ -218,20 +218,20 @@ __builder.AddMarkupContent(49, "\n            ");
 
 __builder.OpenElement(50, "tbody");
 
-                foreach (var jsonObjectx in jsonObjects)
+                foreach (var row in jsonObjects)
                 {
 __builder.OpenElement(51, "tr");
 
-                    foreach (var itemrow in jsonObjectx.Properties())
+                    foreach (var cell in row.Properties())
                     {
-                        if (itemrow.Value.Type == JTokenType.Array)
+                        if (cell.Value.Type == JTokenType.Array)
                         {
 __builder.AddMarkupContent(52, "<td>UNSUPPORTED</td>");
                         }
-                        else if (itemrow.Value.Type == JTokenType.Object)
+                        else if (cell.Value.Type == JTokenType.Object)
                         {
-                            var itemrowlist = ((JObject)itemrow.Value).Properties().Select(x => $"<div><b>{System.Net.WebUtility.HtmlEncode(x.Name)}</b> <span>: {System.Net.WebUtility.HtmlEncode(x.Value.ToString())}</span></div>").ToList();
-                            string datacolumn = string.Join("", itemrowlist);
+                            var cellLines = ((JObject)cell.Value).Properties().Select(x => $"<div><b>{System.Net.WebUtility.HtmlEncode(x.Name)}</b> <span>: {System.Net.WebUtility.HtmlEncode(x.Value.ToString())}</span></div>").ToList();
+                            string datacolumn = string.Join("", cellLines);
 
 __builder.OpenElement(53, "td");
 __builder.OpenElement(54, "div");
@@ -244,7 +244,7 @@ __builder.CloseElement();
                         {
 
 __builder.OpenElement(56, "td");
-__builder.AddContent(57, itemrow.Value);
+__builder.AddContent(57, cell.Value);
 __builder.CloseElement();
 
                         }
