@@ -11,7 +11,7 @@ using Garmelin.Services;
 using Microsoft.AspNetCore.Components.Routing;
 using Telerik.Blazor;
 using Telerik.Blazor.Components;
-using SystemSvg = Telerik.SvgIcons;
+using Telerik.SvgIcons;
 using Garmelin.Common;
 
 namespace Garmelin.Components;
@@ -68,7 +68,7 @@ public class EnrollmentStatusDialog : ComponentBase
         {
             content.OpenComponent<WindowAction>(23);
             content.AddAttribute(24, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CreateNewEnrollmentStatus));
-            content.AddAttribute(25, "Icon", (object)SystemSvg.SvgIcon.Plus);
+            content.AddAttribute(25, "Icon", (object)SvgIcon.Plus);
             content.CloseComponent();
         }));
         builder.CloseComponent();
@@ -80,7 +80,7 @@ public class EnrollmentStatusDialog : ComponentBase
         {
             content.OpenComponent<WindowAction>(31);
             content.AddAttribute(32, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveEnrollmentStatuses));
-            content.AddAttribute(33, "Icon", (object)SystemSvg.SvgIcon.Save);
+            content.AddAttribute(33, "Icon", (object)SvgIcon.Save);
             content.CloseComponent();
         }));
         builder.CloseComponent();
@@ -130,7 +130,7 @@ public class EnrollmentStatusDialog : ComponentBase
 
             builder.OpenComponent<TelerikButton>(64);
             builder.AddAttribute(65, "Class", "float-end");
-            builder.AddAttribute(66, "Icon", (object)SystemSvg.SvgIcon.X);
+            builder.AddAttribute(66, "Icon", (object)SvgIcon.X);
             builder.AddAttribute(67, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CancelCreateNewEnrollmentStatus));
             builder.CloseComponent();
 
@@ -222,7 +222,7 @@ public class EnrollmentStatusDialog : ComponentBase
             {
                 content.OpenComponent<GridCommandButton>(128);
                 content.AddAttribute(129, "Command", "Delete");
-                content.AddAttribute(130, "Icon", (object)SystemSvg.SvgIcon.Trash);
+                content.AddAttribute(130, "Icon", (object)SvgIcon.Trash);
                 content.CloseComponent();
             }));
             commands.CloseComponent();

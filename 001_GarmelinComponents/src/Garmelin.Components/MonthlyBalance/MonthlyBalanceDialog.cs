@@ -439,13 +439,12 @@ namespace Garmelin.Components
 
         private void DeleteCapitatedPayment(GridCommandEventArgs args)
         {
-            var d = (CapitatedPayment)args.Item;
-            MonthlyBalance.CapitatedPayments.Remove(d);
+            var payment = (CapitatedPayment)args.Item;
+            MonthlyBalance.CapitatedPayments.Remove(payment);
         }
 
         private void UpdateCapitatedPayment(GridCommandEventArgs args)
         {
-            var post = (CapitatedPayment)args.Item;
             var state = capitatedPaymentsGrid?.GetState();
             if (state.EditItem != null)
             {

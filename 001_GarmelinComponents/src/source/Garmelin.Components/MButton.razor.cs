@@ -60,7 +60,7 @@ public class MButton : SecureComponentBase
     public bool Hidden { get; set; }
 
     /// <summary>
-    /// Gets or sets a value indicating whether the button is disabled.
+    /// Gets or sets a value indicating whether the button is enabled.
     /// </summary>
     [Parameter]
     public bool Enabled { get; set; } = true;

@@ -65,7 +65,6 @@ namespace Garmelin.Components
 
         private async Task LoadCarePlan()
         {
-            var useFastApi = StateService.Settings.Configuration;
             var carePlanResult = await ApiService.GetAsync<CarePlan>(new Dictionary<string, string> { { "memberId", Member.Id } });
             carePlan = carePlanResult;
             carePlanHeaderModel = new() { carePlan };
