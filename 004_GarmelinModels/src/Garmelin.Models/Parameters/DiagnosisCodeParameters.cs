@@ -54,7 +54,7 @@ namespace Garmelin.Models.Parameters
         {
             var sb = new StringBuilder();
             sb.Append("Take=" + Take);
-            sb.Append("&SearchString=" + System.Uri.EscapeDataString(SearchString ?? string.Empty));
+            sb.Append("&SearchString=" + System.Web.HttpUtility.UrlEncode(SearchString));
             sb.Append("&OrderBy=" + OrderBy);
             sb.Append("&Current=" + Current);
             sb.Append("&CurrentPage=" + CurrentPage);

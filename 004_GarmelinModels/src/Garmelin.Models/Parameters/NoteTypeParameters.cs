@@ -11,7 +11,7 @@ public class NoteTypeParameters:IOrderedQueryParameters, IPagedQueryParameters
     public override string ToString()
     {
         return $"Take={Take}" +
-               $"&SearchString={System.Uri.EscapeDataString(SearchString ?? string.Empty)}" +
+               $"&SearchString={System.Web.HttpUtility.UrlEncode(SearchString)}" +
                $"&OrderBy={OrderBy}" +
                $"&CurrentPage={CurrentPage}";;
     }

@@ -29,7 +29,7 @@ public class UserTaskParameters : IPagedQueryParameters, IOrderedQueryParameters
             $"&MemberId={MemberId}" +
             $"&StartDate={StartDate?.ToShortDateString()}" +
             $"&EndDate={EndDate?.ToShortDateString()}" +
-            $"&SearchString={Uri.EscapeDataString(SearchString ?? string.Empty)}" +
+            $"&SearchString={System.Web.HttpUtility.UrlEncode(SearchString)}" +
             $"&TaskTypeId={TaskTypeId}" +
             $"&Open={Open}" +
             $"&AssignedGroupName={AssignedGroupName}" +
