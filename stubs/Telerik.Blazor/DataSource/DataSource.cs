@@ -49,7 +49,6 @@ namespace Telerik.DataSource.Extensions
     public class DataSourceResult
     {
         public IEnumerable Data { get; set; }
-        public int Total { get; set; }
     }
 
     // Applies a read request's filters, sorts and page to a list already in memory.
@@ -60,7 +59,7 @@ namespace Telerik.DataSource.Extensions
             var all = GridData.Sort(items.Where(i => request.Filters.All(f => GridData.Matches(i, f))),
                 request.Sorts.Select(s => (s.Member, s.SortDirection == ListSortDirection.Descending))).ToList();
             var page = request.PageSize > 0 ? all.Skip((Math.Max(request.Page, 1) - 1) * request.PageSize).Take(request.PageSize).ToList() : all;
-            return new DataSourceResult { Data = page, Total = all.Count };
+            return new DataSourceResult { Data = page };
         }
     }
 }
