@@ -161,7 +161,8 @@ public partial class EncounterSubmissionDialog : MComponent
 	{
 		if (await Dialogs.ConfirmAsync("Are you sure you want to exclude this encounter?", "Confirm"))
 		{
-			await ApiService.PutAsync(EncounterSubmission, "void", false);
+			EncounterSubmission.ChangeStatus(Edi837SubmissionStatus.Excluded);
+			await ApiService.PutAsync(EncounterSubmission, null, false);
 			await EncountersUpdated.InvokeAsync();
 			await CloseEncounterSubmissionWindow();
 		}

@@ -137,7 +137,7 @@ public class RuleTests : JobsContext
     }
 
     [Fact]
-    public void Voiding_an_accepted_encounter_resubmits_it_and_excluding_a_pending_one_excludes_it()
+    public void Voiding_an_accepted_encounter_resubmits_it_and_excluding_a_pending_or_accepted_one_excludes_it()
     {
         EncounterSubmission Submission(Edi837SubmissionStatus status, bool accepted)
         {
@@ -156,14 +156,18 @@ public class RuleTests : JobsContext
             cut.WaitForAssertion(() => Assert.Equal(question, cut.Find(".k-dialog .k-window-content").TextContent));
             Fire(() => Button(cut.Find(".k-dialog"), "OK"));
         }
-        var (accepted, pending) = (Submission(Edi837SubmissionStatus.Submitted, true), Submission(Edi837SubmissionStatus.Pending, false));
+        var (accepted, pending, acceptedToExclude) = (Submission(Edi837SubmissionStatus.Submitted, true), Submission(Edi837SubmissionStatus.Pending, false),
+            Submission(Edi837SubmissionStatus.Accepted, true));
 
         Confirm(accepted, "Void", "This Encounter will be voided, but the linked Claim/Note must be manually voided. Do you want to continue?");
         Confirm(pending, "Exclude", "Are you sure you want to exclude this encounter?");
+        Confirm(acceptedToExclude, "Exclude", "Are you sure you want to exclude this encounter?");
 
         var (voided, excluded) = (Eventually(() => Stored<EncounterSubmission>(accepted.Id) is { Status: Edi837SubmissionStatus.ToResubmit } v ? v : throw new Exception()),
             Eventually(() => Stored<EncounterSubmission>(pending.Id) is { Status: Edi837SubmissionStatus.Excluded } v ? v : throw new Exception()));
+        var excludedAccepted = Eventually(() => Stored<EncounterSubmission>(acceptedToExclude.Id) is { Status: not Edi837SubmissionStatus.Accepted } v ? v : throw new Exception());
         Assert.Equal((true, false), (voided.Encounter.Void, excluded.Encounter.Void));
+        Assert.Equal((Edi837SubmissionStatus.Excluded, false), (excludedAccepted.Status, excludedAccepted.Encounter.Void));
         Assert.Equal("8", voided.MapFrequencyCode());
     }
 
