@@ -233,6 +233,9 @@ namespace Garmelin.Components
             if (ServiceAuthorizationId != null)
                 serviceAuthorization = await ApiService.GetAsync<ServiceAuthorization>(ServiceAuthorizationId);
 
+            if (serviceAuthorization == null)
+                return;
+
             member = await ApiService.GetAsync<Member>(serviceAuthorization!.Member.Id);
 
             var appUserIds = member?.Enrollments?

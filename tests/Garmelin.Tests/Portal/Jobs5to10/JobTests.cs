@@ -6,6 +6,7 @@ using System.Text.Json.Nodes;
 using AngleSharp.Dom;
 using Bunit;
 using Garmelin.Models;
+using Garmelin.Services;
 using GarmelinApi;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
@@ -233,6 +234,17 @@ public class JobTests : JobsContext
         Assert.Equal(true, Eventually(() => JSInterop.Invocations["invokePrint"].Single()).Arguments[0]);
         Assert.Contains(shown, cut.Markup);
         Assert.Empty(cut.FindAll("nav"));
+    }
+
+    [Fact]
+    public void P9_a_service_authorization_that_is_not_found_leaves_the_print_tab_empty()
+    {
+        SignIn(Dana);
+        var cut = RenderApp("/print?Type=serviceauthorization&Id=serviceauthorization-599");
+
+        cut.WaitForAssertion(() => Assert.Contains(Services.GetService<NotificationService>()!.Messages, m => m.ThemeColor == "error"));
+        Assert.Empty(JSInterop.Invocations["invokePrint"]);
+        Assert.Empty(cut.FindAll(".card"));
     }
 
     [Fact]
