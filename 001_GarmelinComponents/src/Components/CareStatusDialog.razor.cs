@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
+using Newtonsoft.Json;
 using Garmelin.Models;
 using static Garmelin.Models.Extensions;
 using Garmelin.Services;
@@ -29,6 +30,7 @@ public class CareStatusDialog : MComponent
     private ObservableCollection<SubmissionViewModel> selectedSubmissions = [];
     private CareStatus? selectedCareStatus;
     private CareStatus? originalCareStatus;
+    private string? uneditedCareStatus;
     private SubmissionViewModel? currentSubmission;
     private List<string> validationMessages = [];
 
@@ -160,6 +162,7 @@ public class CareStatusDialog : MComponent
     private async Task SelectCareStatus(CareStatus careStatus)
     {
         selectedCareStatus = careStatus;
+        uneditedCareStatus = JsonConvert.SerializeObject(careStatus);
         addingNewCareStatus = false;
         adminMode = false;
         selectedSubmissions.Clear();
@@ -193,6 +196,8 @@ public class CareStatusDialog : MComponent
 
     private void CancelSelectedCareStatus()
     {
+        if (!addingNewCareStatus && uneditedCareStatus is not null)
+            JsonConvert.PopulateObject(uneditedCareStatus, originalCareStatus ?? selectedCareStatus!, new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
         selectedCareStatus = null;
         originalCareStatus = null;
         addingNewCareStatus = false;

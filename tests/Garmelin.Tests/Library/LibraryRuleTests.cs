@@ -230,4 +230,23 @@ public class LibraryRuleTests : LibraryTestContext
         Assert.Equal(0, confirmed);
         Assert.NotEmpty(cut.FindAll(".k-window"));
     }
+
+    [Fact]
+    public void L15_cancelling_the_edit_of_a_listed_record_leaves_it_as_it_was()
+    {
+        var member = Get<Member>("member-1001");
+        var cut = Host<CareStatusDialog>(p => p.Add(c => c.Member, member).Add(c => c.Enrollment, member.Enrollments[0]));
+        Act(cut, () => cut.Find("div[blazor\\:onclick]").Click());
+        Act(cut, () => Button(Window(cut, "Evelyn"), "Add New").Click());
+        Pick(cut, () => Field(Window(cut, "Evelyn"), "Type"), "Care Setting");
+        Pick(cut, () => Field(Window(cut, "Evelyn"), "Status"), "Nursing Home");
+        Act(cut, () => Field(Window(cut, "Evelyn"), "Notes").QuerySelector("textarea").Input("Moved in on Monday"));
+        Act(cut, () => Button(Window(cut, "Evelyn"), "OK").Click());
+
+        Act(cut, () => Row(Window(cut, "Evelyn").QuerySelector(".k-grid"), "Nursing Home").Click());
+        Act(cut, () => Field(Window(cut, "Evelyn"), "Notes").QuerySelector("textarea").Input("Typed by mistake"));
+        Act(cut, () => IconButton(Window(cut, "Evelyn"), "x").Click());
+
+        Assert.Equal("Moved in on Monday", member.Enrollments[0].CareStatuses.Single().Notes);
+    }
 }
