@@ -120,4 +120,31 @@ public class ClaimAndMemberTests
         Assert.Equal("Active - LCM 1 - Nursing Home", statuses.GetCurrentCareStatusDisplay(Day));
         Assert.Equal("Closed - Deceased", statuses.GetCurrentCareStatusDisplay(Day.AddDays(5)));
     }
+
+    [Fact]
+    public void A_member_was_WAY_in_a_range_when_the_WAY_status_and_the_enrollment_began_inside_it()
+    {
+        var way = new CareStatus { Type = CareStatusType.Program, ProgramStatus = ProgramStatus.WAY, EffectiveDate = Day.AddDays(5), RecordChangeType = SubmissionRecordChangeType.Add };
+        var enrollment = new Enrollment { BenefitPlan = new BenefitPlanInfo { Name = "MI Choice" }, CareStatuses = [way] };
+        enrollment.StatusList.Add(new EnrollmentStatus { Name = "Active", EffectiveDate = Day.AddDays(3) });
+        var member = new Member { Enrollments = [enrollment] };
+
+        Assert.True(member.WasWAYDuringRange(Day, Day.AddDays(10)));
+        Assert.False(member.WasWAYDuringRange(Day, Day.AddDays(4)));
+    }
+
+    [Fact]
+    public void Extra_monthly_hours_count_for_each_month_of_the_span()
+    {
+        var auth = new ServiceAuthorization
+        {
+            CodeRange = new CodeRange { UnitDefinition = UnitDefinition.Hour },
+            Frequency = [new AuthorizationFrequency { Status = FrequencyStatus.Approved, EffectiveDate = new DateTime(2024, 1, 1), InputInterval = FrequencyInterval.Month,
+                InputUnitDefinition = UnitDefinition.Hour, InputUnitCount = 10, InputUnitCountExtraHoursPerMonth = 2, CostPerUnit = 5 }]
+        };
+
+        var total = auth.TotalInSpan(new DateTime(2024, 1, 1), new DateTime(2024, 3, 31));
+
+        Assert.Equal((36M, 180M), (total.Units, total.Cost));
+    }
 }

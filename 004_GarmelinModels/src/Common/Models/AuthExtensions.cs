@@ -258,6 +258,7 @@ public static class AuthExtensions
             if (auth.CodeRange?.UnitDefinition == UnitDefinition.Hour)
                 reportable = lastFreq.InputUnitCountExtraHoursPerMonth;
 
+            reportable *= date.CountOfMonthsBetween(end);
             returnValue.Units += reportable;
             returnValue.Cost += reportable * lastFreq.CostPerUnit;
         }

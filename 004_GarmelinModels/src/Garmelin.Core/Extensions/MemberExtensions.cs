@@ -441,7 +441,7 @@ public static class MemberExtensions
     {
         var mi_choice = member.Enrollments
             .Where(e => e.BenefitPlan.Name == "MI Choice")
-            .Where(e => e.ActiveDate <= startDate)
+            .Where(e => e.ActiveDate <= endDate)
             .Where(e => e.ClosedDate == null || e.ClosedDate >= startDate)
             .FirstOrDefault();
 
@@ -452,7 +452,7 @@ public static class MemberExtensions
             .Where(s => s.RecordChangeType != SubmissionRecordChangeType.Delete)
             .Where(s => s.Type == CareStatusType.Program)
             .Where(s => s.ProgramStatus == ProgramStatus.WAY)
-            .Where(s => s.EffectiveDate <= startDate)
+            .Where(s => s.EffectiveDate <= endDate)
             .Where(s => s.EndDate == null || s.EndDate >= startDate)
             .Count();
 
