@@ -232,11 +232,13 @@ public partial class EncounterSubmissionDialog : MComponent
 
 	private void UpdatePrincipalDiagnosis(DiagnosisCodeDescription diagnosisCodeDescription)
 	{
+		EncounterSubmission.Encounter.InstitutionalFields.PrincipalDiagnosis ??= new ClaimDiagnosis();
 		EncounterSubmission.Encounter.InstitutionalFields.PrincipalDiagnosis.DiagnosisCodeInfo = diagnosisCodeDescription;
 	}
 
 	private void UpdateAdmittingDiagnosis(DiagnosisCodeDescription diagnosisCodeDescription)
 	{
+		EncounterSubmission.Encounter.InstitutionalFields.AdmittingDiagnosis ??= new ClaimDiagnosis();
 		EncounterSubmission.Encounter.InstitutionalFields.AdmittingDiagnosis.DiagnosisCodeInfo = diagnosisCodeDescription;
 	}
 

@@ -172,6 +172,26 @@ public class RuleTests : JobsContext
     }
 
     [Fact]
+    public void An_institutional_encounter_takes_an_admitting_diagnosis_it_had_none_of()
+    {
+        var submission = new EncounterSubmission
+        {
+            Status = Edi837SubmissionStatus.Pending,
+            Encounter = new Encounter { ClaimType = ClaimType.Institutional, InstitutionalFields = new(), EncounterLines = [] }
+        };
+        var cut = Host<EncounterSubmissionDialog>(p => p.Add(d => d.EncounterSubmission, submission));
+
+        Fire(() => Value(cut, "Admitting Diagnosis").QuerySelector(".fake-link"));
+        Fire(() => cut.FindAll(".k-window li.k-tabstrip-item").Single(t => t.TextContent.Trim() == "All Codes"));
+        Type(() => Window(cut, "Select Diagnosis Code").QuerySelector(".k-grid-toolbar input"), "unsteadiness");
+        cut.WaitForAssertion(() => Assert.Single(RowsOf(Window(cut, "Select Diagnosis Code"))));
+        Fire(() => RowsOf(Window(cut, "Select Diagnosis Code")).Single());
+
+        cut.WaitForAssertion(() => Assert.Equal("R26.81 - Unsteadiness on feet", Text(Value(cut, "Admitting Diagnosis"))));
+        Assert.Equal("R2681", submission.Encounter.InstitutionalFields.AdmittingDiagnosis.DiagnosisCodeInfo.Code);
+    }
+
+    [Fact]
     public void An_encounter_line_without_a_diagnosis_keeps_the_submission_from_being_saved()
     {
         var submission = new EncounterSubmission
