@@ -354,7 +354,7 @@ namespace Garmelin.Components
 
         void RenderMemberAddress(RenderTreeBuilder builder)
         {
-            var address = selectedMember?.Addresses?.Current(a => a.Type == Address.AddressType.Home).FirstOrDefault();
+            var address = selectedMember?.Addresses?.Current(a => a.Type == Address.AddressType.Home).FirstOrDefault(a => a.Type == Address.AddressType.Home);
             builder.OpenElement(0, "div");
             builder.AddContent(1, address?.SummaryLineOne());
             builder.CloseElement();

@@ -182,7 +182,7 @@ namespace Garmelin.Components
         {
             var address = member?.Addresses?
                 .Current(a => a.Type == Address.AddressType.Home)
-                .FirstOrDefault();
+                .FirstOrDefault(a => a.Type == Address.AddressType.Home);
 
             builder.OpenElement(0, "div");
             builder.AddContent(1, address != null ? address.SummaryLineOne() : null);

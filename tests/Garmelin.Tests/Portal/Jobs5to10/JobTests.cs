@@ -248,6 +248,19 @@ public class JobTests : JobsContext
     }
 
     [Fact]
+    public void P9_the_printed_home_address_is_not_the_mailing_address_listed_before_it()
+    {
+        Store.Find("Member", "member-1001")!["addresses"]!.AsArray().Insert(0, JsonNode.Parse(
+            """{"type":2,"effectiveDate":"2021-01-01T00:00:00","effectiveDateStatus":2,"address1":"PO Box 14","city":"Chicago","state":"IL","zip":"60601"}"""));
+        SignIn(Dana);
+        var cut = RenderApp("/print?Type=serviceauthorization&Id=serviceauthorization-501");
+
+        Eventually(() => JSInterop.Invocations["invokePrint"].Single());
+        Assert.Contains("2217 N Kedzie Ave", cut.Markup);
+        Assert.DoesNotContain("PO Box 14", cut.Markup);
+    }
+
+    [Fact]
     public void P10_help_lists_the_help_documents_downloads_one_and_shows_the_support_contacts_of_the_settings()
     {
         SignIn(Dana);
