@@ -134,6 +134,16 @@ public class ClaimAndMemberTests
     }
 
     [Fact]
+    public void The_center_as_of_a_date_is_the_one_assigned_by_then()
+    {
+        var enrollment = new Enrollment { CenterAssignments = [new() { CenterName = "Northside", EffectiveDate = Day }, new() { CenterName = "Southside", EffectiveDate = Day.AddDays(30) }] };
+        enrollment.StatusList.Add(new EnrollmentStatus { Name = "Active", EffectiveDate = Day });
+        var member = new Member { Enrollments = [enrollment] };
+
+        Assert.Equal(("Northside", "Southside"), (member.CurrentCenterName(Day.AddDays(10), true), member.CurrentCenterName(Day.AddDays(40), true)));
+    }
+
+    [Fact]
     public void Extra_monthly_hours_count_for_each_month_of_the_span()
     {
         var auth = new ServiceAuthorization

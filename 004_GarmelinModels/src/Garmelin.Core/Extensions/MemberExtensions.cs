@@ -211,7 +211,7 @@ public static class MemberExtensions
             .FirstOrDefault();
 
         var centerName = current
-            ?.CenterAssignments?.OrderByDescending(ca => ca.EffectiveDate)
+            ?.CenterAssignments?.WhereIf(asOf != null, ca => ca.EffectiveDate <= asOf).OrderByDescending(ca => ca.EffectiveDate)
             .FirstOrDefault();
 
         return centerName?.CenterName;
