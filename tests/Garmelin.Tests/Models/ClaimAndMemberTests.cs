@@ -157,4 +157,14 @@ public class ClaimAndMemberTests
 
         Assert.Equal((36M, 180M), (total.Units, total.Cost));
     }
+
+    [Fact]
+    public void A_monthly_frequency_changed_mid_month_keeps_the_months_before_the_change()
+    {
+        AuthorizationFrequency Monthly(DateTime from, decimal hours) => new() { Status = FrequencyStatus.Approved, EffectiveDate = from, InputInterval = FrequencyInterval.Month,
+            InputUnitDefinition = UnitDefinition.Hour, InputUnitCount = hours, CostPerUnit = 5 };
+        var auth = new ServiceAuthorization { CodeRange = new CodeRange { UnitDefinition = UnitDefinition.Hour }, Frequency = [Monthly(new(2024, 1, 1), 10), Monthly(new(2024, 3, 15), 20)] };
+
+        Assert.Equal(40M, auth.TotalInSpan(new DateTime(2024, 1, 1), new DateTime(2024, 3, 31)).Units);
+    }
 }

@@ -204,7 +204,8 @@ public static class AuthExtensions
 
                     if (current != null && currentEndDate.Month == current.EffectiveDate.Month && currentEndDate.Year == current.EffectiveDate.Year && current.InputInterval == FrequencyInterval.Month)
                     {
-                        continue;
+                        currentEndDate = currentEndDate.FirstDayOfMonth().AddDays(-1);
+                        if (currentEndDate < date) continue;
                     }
                 }
 
